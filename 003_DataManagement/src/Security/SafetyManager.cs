@@ -1,0 +1,10 @@
+namespace DataManagement.Security
+{
+    public static class SafetyManager
+    {
+        public static ISecureData GetSafe()
+        {
+            return new DataSafe();
+        }
+    }
+}

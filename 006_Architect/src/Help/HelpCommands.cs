@@ -1,0 +1,45 @@
+using System.Diagnostics;
+using System.IO;
+using Architect.Dialogs;
+using Architect.Properties;
+using System.Windows;
+using System.Globalization;
+
+namespace Architect.Help
+{
+    /// <summary>
+    /// Opens the help manual either online or from the local help folder.
+    /// </summary>
+    public static class HelpCommands
+    {
+        public static void ShowOnlineHelp()
+        {
+            // The URL resource is a format string whose placeholder receives the application name;
+            // the shell opens it with the default handler.
+            Process.Start(string.Format(CultureInfo.InvariantCulture, Resources.HelpCommands_OnlineHelpUrl, ArchitectApplication.Instance.ApplicationIdentification.Name));
+        }
+
+        public static void ShowOfflineHelp()
+        {
+            var helpFilePath = Path.Combine(ArchitectApplication.HelpPath, Resources.HelpCommands_ManualName);
+
+            void ShowErrorMessage()
+            {
+                var description = string.Format(CultureInfo.InvariantCulture, Resources.HelpCommands_CheckIfFileIsPresent, helpFilePath);
+                CustomMessageBox.Show(Resources.HelpCommands_NotPossibleOpenFile, Resources.HelpCommands_FailedOpenFile, description, MessageBoxImage.Error, MessageBoxButton.OK);
+            }
+
+            // Only Win32Exception, such as a missing file, shows the message; other exceptions
+            // propagate.
+            try
+            {
+                Process.Start(helpFilePath);
+            }
+            catch (System.ComponentModel.Win32Exception)
+            {
+                ShowErrorMessage();
+            }
+
+        }
+    }
+}
