@@ -373,7 +373,7 @@ namespace OEMFDTContainer.Utility
 			sb.Append(message);
 
 			// then the parameters
-			if(parameters != null)
+			if(!string.IsNullOrEmpty(parameters))
 				sb.AppendFormat(", {0}", parameters);
 				
 			_streamWriter.WriteLine(sb.ToString());

@@ -52,8 +52,8 @@ namespace Licensing
         }
 
         /// <summary>
-        /// Returns an empty string while no service is set. Otherwise it names the current license
-        /// and the license where the feature is available.
+        /// Returns an empty string while no service is set. Otherwise it names the license where
+        /// the feature is available.
         /// </summary>
         public static string FormatMessage(int featureId)
         {
@@ -63,7 +63,7 @@ namespace Licensing
             }
 
             return string.Format(CultureInfo.CurrentCulture, Resources.LicensedFeature_NotAvailable,
-                Service.GetLicense().LicenseName, Service.FeatureAvailableIn(featureId));
+                Service.FeatureAvailableIn(featureId), string.Empty);
         }
 
         /// <summary>
@@ -77,7 +77,7 @@ namespace Licensing
             }
 
             return string.Format(CultureInfo.CurrentCulture, Resources.LicensedFeature_LicenseNameFeature,
-                Service.FeatureAvailableIn(featureId));
+                Service.FeatureAvailableIn(featureId), string.Empty);
         }
 
         private static void OnServiceAvailable()

@@ -55,7 +55,7 @@ namespace Architect
             ApplicationIdentification applicationIdentification = new ApplicationIdentification();
             // Service, used below, comes from LicensingContext, so the context must be initialized
             // before the presenters are read.
-            LicensingContext.Initialize(new WlmService(), productName: applicationIdentification.Name, companyName: applicationIdentification.CompanyName, companyShortName: applicationIdentification.CompanyShortName);
+            LicensingContext.Initialize(new WlmService(), applicationName: applicationIdentification.Name, companyName: applicationIdentification.CompanyName, companyShortName: applicationIdentification.CompanyShortName);
 
             InitializePresenters();
             // This handler is attached after the first license read, so errors raised by that read
@@ -109,13 +109,13 @@ namespace Architect
             string message;
             switch (e.Error)
             {
-                case ActivationError.ReceiptInvalid:
+                case ActivationError.InvalidLicense:
                     // Format arguments 0 to 2 are the company, serial and key labels shown in the
                     // message.
                     message = string.Format(provider: CultureInfo.CurrentCulture, format: Properties.License.ArchitectLicensing_LicenseCannotBeUpdated, arg0: Properties.License.License_Company, arg1: Properties.License.License_Serial, arg2: Properties.License.License_Key);
                     break;
 
-                case ActivationError.ProcessStartFailure:
+                case ActivationError.ActivationSoftwareFailed:
                 // Unknown errors share the process-start failure text.
                 default:
                     message = string.Format(provider: CultureInfo.CurrentCulture, format: Properties.License.ArchitectLicensing_ActivationSoftwareNotExecuted);

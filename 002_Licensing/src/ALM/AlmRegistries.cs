@@ -1,5 +1,4 @@
 using System.Globalization;
-using Licensing.Ext;
 
 namespace Licensing.ALM
 {

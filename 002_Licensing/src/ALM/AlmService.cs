@@ -1,5 +1,4 @@
 using System;
-using Licensing.Ext;
 
 namespace Licensing.ALM
 {

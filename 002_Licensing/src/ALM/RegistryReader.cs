@@ -1,4 +1,3 @@
-using Licensing.Ext;
 using Microsoft.Win32;
 
 namespace Licensing.ALM

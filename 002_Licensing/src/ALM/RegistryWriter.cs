@@ -5,7 +5,6 @@ using System.IO;
 using System.Security;
 using System.Text;
 using System.Threading;
-using Licensing.Ext;
 
 namespace Licensing.ALM
 {

@@ -24,8 +24,8 @@ namespace Licensing.WLM
         }
 
         /// <summary>
-        /// Each call rescans loaded assemblies and appends the found IDs to the shared static
-        /// Features list, so repeated calls grow it with duplicates.
+        /// Each call rescans loaded assemblies and adds the found IDs that the shared static
+        /// Features list does not hold yet.
         /// </summary>
         internal static LicenseDescription CreatePro()
         {
@@ -99,7 +99,7 @@ namespace Licensing.WLM
                     throw new VeltebexLicenseException("There are duplicated licensed feature IDs. Feature IDs should be unique.");
                 }
 
-                Features.AddRange(proFeaturesId);
+                Features.AddRange(proFeaturesId.Except(Features).ToList());
 
                 return new LicenseDescription(Code, WlmCreator.FormatName(Name), ShortName, Features);
             }
