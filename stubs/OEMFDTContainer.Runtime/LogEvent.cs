@@ -1,6 +1,5 @@
 // Stand-in for the FDT container runtime (OEMFDTContainer.Runtime): the log and audit-trail
 // events it hands to its listeners. Only the members the project uses.
-using System;
 
 namespace OEMFDTContainer.Runtime
 {
@@ -19,7 +18,7 @@ namespace OEMFDTContainer.Runtime
 
     public class LogEvent
     {
-        public LogEvent(LogEventTypeEnum type, string source, string message, object[] data = null, Guid dtmId = default(Guid))
+        public LogEvent(LogEventTypeEnum type, string source, string message, object[] data = null, string dtmId = null)
         {
             Type = type;
             Source = source;
@@ -36,18 +35,18 @@ namespace OEMFDTContainer.Runtime
 
         public object[] Data { get; }
 
-        public Guid DtmId { get; }
+        public string DtmId { get; }
     }
 
     public class AuditTrailEvent
     {
-        public AuditTrailEvent(Guid dtmId, string description)
+        public AuditTrailEvent(string dtmId, string description)
         {
             DtmId = dtmId;
             Description = description;
         }
 
-        public Guid DtmId { get; }
+        public string DtmId { get; }
 
         public string Description { get; }
     }

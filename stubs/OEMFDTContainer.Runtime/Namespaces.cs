@@ -7,3 +7,45 @@ namespace OEMFDTContainer.Runtime.RecordData
     {
     }
 }
+
+namespace OEMFDTContainer.Runtime.ValueData
+{
+    internal static class NamespaceMarker
+    {
+    }
+}
+
+namespace OEMFDTContainer.Runtime.Parameter.NonForGui
+{
+    internal static class NamespaceMarker
+    {
+    }
+}
+
+namespace OEMFDTContainer.Runtime.ComponentInterfaces
+{
+    internal static class NamespaceMarker
+    {
+    }
+}
+
+namespace Fdt.GUI
+{
+    internal static class NamespaceMarker
+    {
+    }
+}
+
+namespace Fdt.Interfaces
+{
+    internal static class NamespaceMarker
+    {
+    }
+}
+
+namespace Fdt.DataManagement.Types
+{
+    internal static class NamespaceMarker
+    {
+    }
+}

@@ -1,0 +1,133 @@
+// Stand-in for the FDT container runtime (OEMFDTContainer.Runtime): the callbacks the frame
+// application implements for the runtime (user interface, multi-user, DTM callback interception)
+// and the windows it hands out. Only the members the project implements or calls.
+using System;
+using System.Windows;
+using Fdt.Frame.Ui;
+using Jigfdt.Fdt100;
+
+namespace OEMFDTContainer.Runtime.Callbacks
+{
+    public delegate void CancelEventHandler(object sender, EventArgs e);
+
+    public interface IEnvironmentGui
+    {
+        string GetWindowCaption(string dtmId, string defaultCaption, bool defaultCaptionIsApplicationId);
+
+        bool NotifyUiFunctionFailedToClose(string dtmId, UiFunction uiFunction, string dtmTag, bool unexpectedError);
+
+        IEnvironmentDialog OpenDialog(string dtmId, string caption, bool captionIsApplicationId, bool sizable, IEnvironmentWindowCallback callback);
+
+        IEnvironmentWindow OpenWindow(string dtmId, string caption, string functionId, bool isDefaultOfflineWindow, bool isDefaultOnlineWindow, bool captionIsApplicationId, bool sizable, IEnvironmentWindowCallback callback);
+
+        DTMDialog.ResultMessageEnum ShowDialog(string dtmId, string text, string caption, DTMDialog.MessageButtonsEnum buttons, DTMDialog.MessageTypeEnum type, DTMDialog.DefaultMessageButtonsEnum defaultButton, string helpFile, string helpContext);
+
+        IProgressUi ShowProgress(string dtmId, string caption, CancelEventHandler cancelCallback);
+    }
+
+    public interface IEnvironmentDialog
+    {
+    }
+
+    public interface IProgressUi
+    {
+    }
+
+    /// <summary>
+    /// A window the frame application opens for a DTM user interface.
+    /// </summary>
+    public interface IEnvironmentWindow
+    {
+        bool Sizable { get; set; }
+
+        object AddActiveXControl(string progId);
+
+        void AddWinFormsControl(System.Windows.Forms.Control control);
+
+        void RequestFocus();
+
+        void Resize(int height, int width);
+
+        /// <summary>The DTM asks to close; false refuses.</summary>
+        bool OnDtmCloseRequest();
+
+        void CloseWindow();
+    }
+
+    public interface IEnvironmentWindowExtended : IEnvironmentWindow
+    {
+        void AddWPFControl(UIElement control);
+    }
+
+    /// <summary>
+    /// The runtime's side of an open window.
+    /// </summary>
+    public interface IEnvironmentWindowCallback
+    {
+        void CloseRequest(bool forceClose);
+    }
+
+    public interface IMultiUserEnvironment
+    {
+        /// <returns>True to retry.</returns>
+        bool DTMDataSynchronizationFailed(string dtmId);
+    }
+
+    /// <summary>
+    /// Lets the frame application stand between a DTM and the container calls it makes.
+    /// </summary>
+    public interface IDTMCallbackInterceptor
+    {
+        IFdtContainer GetEnvironment(string dtmId, IFdtContainer fdtContainer);
+
+        void SetStatemachine(IDTMStatemachineManipulator stateMachineManipulator);
+    }
+
+    public interface IDTMStatemachineManipulator
+    {
+    }
+
+    public interface IEnvironmentCommChannels
+    {
+    }
+
+    public interface IClrExtensionManager
+    {
+    }
+
+    public interface ICustomBusAddressProvider
+    {
+    }
+}
+
+namespace OEMFDTContainer.Runtime.Callbacks.DTMDialog
+{
+    public enum MessageTypeEnum
+    {
+        Information,
+        Exclamation,
+        Request,
+        Error
+    }
+
+    public enum MessageButtonsEnum
+    {
+        Ok,
+        OkCancel,
+        YesNo,
+        YesNoCancel
+    }
+
+    public enum DefaultMessageButtonsEnum
+    {
+    }
+
+    public enum ResultMessageEnum
+    {
+        None,
+        Ok,
+        Cancel,
+        Yes,
+        No
+    }
+}
