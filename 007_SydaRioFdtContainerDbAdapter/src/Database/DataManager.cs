@@ -190,9 +190,7 @@ namespace SydaRio.FdtContainer.DbAdapter.Database
                 bool exist = _projectDatabase.Projects.Any(p => p.ProjectName == projectIdentity.Name || p.ProjectId == projectIdentity.Id);
                 if (exist)
                 {
-                    // The exception is raised when the identity already exists, whatever the
-                    // resource name suggests.
-                    throw new ArgumentException(DbAdapterResource.ProjectIdNotExist, "projectIdentity");
+                    throw new ArgumentException(DbAdapterResource.ProjectAlreadyExistExceptionProjectWithGivenNameAlreadyExist, "projectIdentity");
                 }
 
                 // Otherwise, we add the project to the db

@@ -1,4 +1,5 @@
 using System;
+using System.Data.Linq;
 using System.Data.Linq.Mapping;
 
 namespace SydaRio.FdtContainer.DbAdapter.Database
@@ -74,6 +75,26 @@ namespace SydaRio.FdtContainer.DbAdapter.Database
         /// <summary>
         /// Each chunk needs its own key because Id repeats across chunks of one value.
         /// </summary>
+        [Column(CanBeNull = false, IsPrimaryKey = true)]
+        public Guid PrimaryKey { get; set; }
+    }
+
+    /// <summary>
+    /// One row per chunk of a binary value, as XmlData is for text: rows sharing Id form one value,
+    /// joined in ascending Index order, each chunk at most BinaryDataColumnMaxLength bytes.
+    /// </summary>
+    [Table(Name = "BinaryData")]
+    public class BinaryData
+    {
+        [Column(CanBeNull = false)]
+        public Guid Id { get; set; }
+
+        [Column(CanBeNull = false)]
+        public int Index { get; set; }
+
+        [Column(CanBeNull = false)]
+        public Binary Data { get; set; }
+
         [Column(CanBeNull = false, IsPrimaryKey = true)]
         public Guid PrimaryKey { get; set; }
     }
