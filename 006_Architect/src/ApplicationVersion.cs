@@ -7,6 +7,7 @@ using Architect.Dialogs;
 using Architect.Properties;
 
 using Architect.FrameworkExtensions;
+using Licensing;
 
 namespace Architect
 {
@@ -83,7 +84,7 @@ namespace Architect
             // own message box.
             if (!Validate())
             {
-                CustomMessageBox.Show(message: Resources.ApplicationVersion_FailedToRetrieveVersion, ArchitectApplication.Instance.ApplicationName);
+                CustomMessageBox.Show(messageBoxText: Resources.ApplicationVersion_FailedToRetrieveVersion, ArchitectApplication.Instance.ApplicationName);
                 return Resources.ApplicationVersion_VersionNotFound;
             }
 

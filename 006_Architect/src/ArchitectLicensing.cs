@@ -20,6 +20,8 @@ namespace Architect
         /// </summary>
         private static ArchitectLicensing instance;
 
+        private readonly ApplicationIdentification applicationIdentification = new ApplicationIdentification();
+
         /// <summary> Gets the current singleton instance for the license model. </summary>
         public static ArchitectLicensing Instance => instance ?? (instance = new ArchitectLicensing());
         #endregion
@@ -79,14 +81,14 @@ namespace Architect
 
             if (Service.ActivateLicense(licensePath, receiptFilePath))
             {
-                CustomMessageBox.Show(message: Properties.License.ArchitectLicensing_LicenseSuccessfullyUpdated, informativeText: Properties.License.ArchitectLicensing_ActivationSuccessful, image: System.Windows.MessageBoxImage.Information);
+                CustomMessageBox.Show(messageBoxText: Properties.License.ArchitectLicensing_LicenseSuccessfullyUpdated, applicationIdentification.Name, messageBoxDetail: Properties.License.ArchitectLicensing_ActivationSuccessful, icon: System.Windows.MessageBoxImage.Information, button: System.Windows.MessageBoxButton.OK);
                 // Presenters are reloaded only after a successful activation, so the view reflects
                 // the new license.
                 InitializePresenters();
             }
             else
             {
-                CustomMessageBox.Show(message: Properties.License.ArchitectLicensing_LicenseUnsuccessfullyUpdated, informativeText: Properties.License.ArchitectLicensing_ActivationUnsuccessful, image: System.Windows.MessageBoxImage.Information);
+                CustomMessageBox.Show(messageBoxText: Properties.License.ArchitectLicensing_LicenseUnsuccessfullyUpdated, applicationIdentification.Name, messageBoxDetail: Properties.License.ArchitectLicensing_ActivationUnsuccessful, icon: System.Windows.MessageBoxImage.Information, button: System.Windows.MessageBoxButton.OK);
             }
         }
 
@@ -96,11 +98,11 @@ namespace Architect
 
             if (Service.GenerateFingerprint(fingerprintFilePath))
             {
-                CustomMessageBox.Show(message: Properties.License.ArchitectLicensing_FingerprintSuccessfullyGenerated, informativeText: Properties.License.ArchitectLicensing_FingerprintSuccessful, image: System.Windows.MessageBoxImage.Information);
+                CustomMessageBox.Show(messageBoxText: Properties.License.ArchitectLicensing_FingerprintSuccessfullyGenerated, applicationIdentification.Name, messageBoxDetail: Properties.License.ArchitectLicensing_FingerprintSuccessful, icon: System.Windows.MessageBoxImage.Information, button: System.Windows.MessageBoxButton.OK);
             }
             else
             {
-                CustomMessageBox.Show(message: Properties.License.ArchitectLicensing_FingerprintUnsuccessfullyGenerated, informativeText: Properties.License.ArchitectLicensing_FingerprintUnsuccessful, image: System.Windows.MessageBoxImage.Information);
+                CustomMessageBox.Show(messageBoxText: Properties.License.ArchitectLicensing_FingerprintUnsuccessfullyGenerated, applicationIdentification.Name, messageBoxDetail: Properties.License.ArchitectLicensing_FingerprintUnsuccessful, icon: System.Windows.MessageBoxImage.Information, button: System.Windows.MessageBoxButton.OK);
             }
         }
 
@@ -122,7 +124,7 @@ namespace Architect
                     break;
             }
 
-            CustomMessageBox.Show(message, informativeText: Properties.License.ArchitectLicensing_ActivationFailed, image: System.Windows.MessageBoxImage.Error);
+            CustomMessageBox.Show(message, applicationIdentification.Name, messageBoxDetail: Properties.License.ArchitectLicensing_ActivationFailed, icon: System.Windows.MessageBoxImage.Error, button: System.Windows.MessageBoxButton.OK);
         }
         #endregion
     }

@@ -10,9 +10,9 @@ using Architect.BaseObjects.Verifications;
 using Architect.Dialogs;
 using Architect.LogMessages;
 
-using Altus.DataManagement;
-using Altus.DataManagement.AutomationData;
-using Altus.DataManagement.CommonData;
+using DataManagement;
+using DataManagement.AutomationData;
+using DataManagement.CommonData;
 
 namespace Architect
 {

@@ -73,7 +73,7 @@ namespace Architect
 
             // Create the FDT environment based on the current directory, catalog and projects
             ApplicationConfiguration configuration = ApplicationConfiguration.Instance;
-            FdtEnvironment = FdtEnvironment.Create(directory: AppDomain.CurrentDomain.BaseDirectory, xmlSchemasDirectory: Path.Combine(configuration.PublicDirectoryPath, XmlSchemasFolderName), catalogFilePath: Path.Combine(configuration.PublicDirectoryPath, DtmCatalogFolderName, DtmCatalogFileName));
+            FdtEnvironment = FdtEnvironment.Create(frameworkConfigXmlPath: AppDomain.CurrentDomain.BaseDirectory, fdtSchemaPath: Path.Combine(configuration.PublicDirectoryPath, XmlSchemasFolderName), dtmCatalogFilePath: Path.Combine(configuration.PublicDirectoryPath, DtmCatalogFolderName, DtmCatalogFileName));
 
             // ProjectsManager comes from FdtEnvironment, so this subscription has to follow its
             // creation.
@@ -91,9 +91,9 @@ namespace Architect
             }
 
             ProjectsManager.LoadFinished -= ProjectsManager_LoadFinished;
-            // The project is closed without saving configuration before the environment it belongs
-            // to is finalized.
-            ProjectsManager.CloseProject(isCancelled: false, saveConfiguration: false);
+            // The project is closed, keeping its lock, before the environment it belongs to is
+            // finalized.
+            ProjectsManager.CloseProject(unlockProject: false, runningAsync: false);
 
 
             // Finalize current FDT environment
@@ -137,20 +137,20 @@ namespace Architect
         /// <summary> Synchronizes the current project data from then network to its local files. </summary>
         public static void SynchronizeProject()
         {
-            ProjectsManager?.SynchronizeProject(isCancelled: false);
+            ProjectsManager?.SynchronizeProject(runningAsync: false);
         }
 
         /// <summary> Saves the current project to its respective working directory. </summary>
         public static void SaveProject()
         {
-            ProjectsManager?.SaveProject(isCancelled: false);
+            ProjectsManager?.SaveProject(runningAsync: false);
         }
 
         /// <summary> Closes the current project, prompting to save if desired. </summary>
         public static void CloseProject()
         {
-            // Passes isCancelled true, unlike Shutdown, which closes with false.
-            ProjectsManager?.CloseProject(isCancelled: true, saveConfiguration: false);
+            // Releases the project's lock, unlike Shutdown, which keeps it.
+            ProjectsManager?.CloseProject(unlockProject: true, runningAsync: false);
         }
 
         /// <summary> Locks operations. </summary>
@@ -172,7 +172,7 @@ namespace Architect
         {
             // Catalog is read without a null check, so this requires Startup to have run. The
             // update starts only when the box returns OK.
-            if (Catalog.IsUpdateRequired && CustomMessageBox.Show(message: Properties.FdtFrame.DtmCatalog_OutOfDate, ArchitectApplication.Instance.ApplicationName, informativeText: string.Empty, Resources.DialogButton_Yes, button3Text: Resources.DialogButton_No, image: System.Windows.MessageBoxImage.Question) == System.Windows.MessageBoxResult.OK)
+            if (Catalog.IsUpdateRequired && CustomMessageBox.Show(messageBoxText: Properties.FdtFrame.DtmCatalog_OutOfDate, ArchitectApplication.Instance.ApplicationName, messageBoxDetail: string.Empty, Resources.DialogButton_Yes, System.Windows.Visibility.Visible, cancelButtonText: Resources.DialogButton_No, icon: System.Windows.MessageBoxImage.Question) == System.Windows.MessageBoxResult.OK)
             {
                 Catalog.StartUpdate();
                 // The update runs while this progress dialog is open, and its stop action calls
@@ -245,7 +245,7 @@ namespace Architect
 
         private static void LogProvider_ReportLog(object sender, LogEventArgs e)
         {
-            LogEntry logEntry = new LogEntry(severity: e.Severity, timestamp: e.Timestamp, origin: AssetManagentOrigin, group: e.Device, message: e.Text);
+            LogEntry logEntry = new LogEntry(severity: e.Severity, timestamp: e.Timestamp, origin: AssetManagentOrigin, device: e.Device, text: e.Text);
             LogManager.Instance.AddLog(logEntry);
         }
 
@@ -268,7 +268,7 @@ namespace Architect
             string item = e.Item is null ? string.Empty : FormatItem();
             string details = error + item;
 
-            return CustomMessageBox.Show(message: e.Text, title: e.Title, informativeText: details, image: e.Icon, button: e.Button);
+            return CustomMessageBox.Show(messageBoxText: e.Text, windowTitle: e.Title, messageBoxDetail: details, icon: e.Icon, button: e.Button);
         }
 
         private static void ScanManager_ResultsAvailable(object sender, ScanResultsEventArgs e)

@@ -257,7 +257,7 @@ namespace Architect
             {
                 ConnectionAdapter connection = new ConnectionAdapter();
                 connection.DataHandlingError += ServerConnection_DataHandlingError;
-                isValidConnection = connection.TestConnection(ipAddress: ipAddress, port: int.Parse(ServerPort.Value, provider: CultureInfo.InvariantCulture), ServerUser, securePassword: SafetyManager.GetSafe().Encrypt(SecureServerPassword));
+                isValidConnection = connection.TestConnection(serverAddress: ipAddress, port: int.Parse(ServerPort.Value, provider: CultureInfo.InvariantCulture), ServerUser, pass: SafetyManager.GetSafe().Encrypt(SecureServerPassword));
             }
 
             // IsValid is set before IsTested and IsTesting change, so the result is already in
@@ -270,7 +270,7 @@ namespace Architect
         private void ServerConnection_DataHandlingError(object sender, DataHandlingErrorEventArgs e)
         {
             // Errors raised by the test connection are shown to the user as a warning box.
-            CustomMessageBox.Show(message: e.Message, applicationIdentification.Name, informativeText: e.Details, image: System.Windows.MessageBoxImage.Exclamation, button: System.Windows.MessageBoxButton.OK);
+            CustomMessageBox.Show(messageBoxText: e.Message, applicationIdentification.Name, messageBoxDetail: e.Details, icon: System.Windows.MessageBoxImage.Exclamation, button: System.Windows.MessageBoxButton.OK);
         }
         #endregion
     }

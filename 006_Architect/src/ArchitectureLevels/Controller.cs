@@ -6,15 +6,11 @@ using System.Runtime.Serialization;
 using System.Windows;
 using Architect.ArchitectureLevels.DeviceComponents;
 using Architect.BaseObjects.Library;
-using Architect.BaseObjects.Tree;
-using Architect.DataTypes.Models;
 using Architect.Dialogs;
 using Architect.Enums;
-using Architect.Exceptions;
 using Architect.IECLanguageManager;
 using Architect.MemoryAllocation;
 using Architect.ZENRIMEX;
-using Architect.Schemas;
 
 namespace Architect.ArchitectureLevels
 {

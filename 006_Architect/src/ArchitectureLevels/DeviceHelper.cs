@@ -45,7 +45,7 @@ namespace Architect.ArchitectureLevels
             return device.HardwareCategories.Contains(43000) && device.HardwareCategories.Contains(48000);
         }
 
-        public static bool IsCpu(HardwareBase hardware)
+        public static bool IsCpu(this HardwareBase hardware)
         {
             if (hardware.HardwareCategories == null)
             {
@@ -164,7 +164,7 @@ namespace Architect.ArchitectureLevels
             return (module.LibraryCategory == LibraryCategories.IOModulesXtormCategoryName || module.LibraryCategory == LibraryCategories.ModulesXtormCategoryName) && module.Family == Enums.DeviceCategories.HadronFamilyId;
         }
 
-        public static bool IsFieldbusDevice(HardwareBase hardware)
+        public static bool IsFieldbusDevice(this HardwareBase hardware)
         {
             if (hardware.HardwareCategories == null)
             {

@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Forms;
 using Architect.BaseObjects.Verifications;
-using Architect.Classes;
 using Architect.Dialogs;
 using FdtCore;
 using FdtCore.Project;

@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Architect.BaseObjects.Verifications;
-using Architect.Classes;
 using Architect.Properties;
 
 namespace Architect.CustomControls

@@ -44,7 +44,7 @@ namespace Architect.CustomControls
                 }
             }
             else 
-                Dialogs.CustomMessageBox.Show(FdtFrame.DtmChannelSelection_NoItemSelected, ArchitectApplication.Instance.ApplicationName, MessageBoxImage.Information);
+                Dialogs.CustomMessageBox.Show(Properties.FdtFrame.DtmChannelSelection_NoItemSelected, ArchitectApplication.Instance.ApplicationName, MessageBoxImage.Information);
         }
 
         /// <summary>

@@ -152,7 +152,7 @@ namespace Architect.CustomControls
 		/// </summary>
 		private void Close( )
 		{
-			Window window = GetWindow( this );
+			Window window = Window.GetWindow( this );
 			window.DialogResult = true;
 			window.Close( );
 		}

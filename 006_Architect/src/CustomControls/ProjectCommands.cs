@@ -90,7 +90,7 @@ namespace Architect.CustomControls
 			// open.
 			AsyncProjectManager.SaveAsync
 			(
-				execAfterSave: ( ) =>
+				completedCallback: ( ) =>
 				{
 					AsyncProvider.RunInUIThread
 					(
@@ -124,7 +124,7 @@ namespace Architect.CustomControls
 
 			AsyncProjectManager.SaveAsync
 			(
-				execAfterSave: ( ) =>
+				completedCallback: ( ) =>
 				{
 					AsyncProvider.RunInUIThread
 					(
@@ -202,7 +202,7 @@ namespace Architect.CustomControls
 		{
 			if( initialize )
 			{
-				ProjectWindow.ViewsContainer.SelectView( diagramExpanded: false, explorerExpanded: false, errorReportExpanded: false, responseValuesExpanded: false, propertiesExpanded: true, propertiesTypesExpanded: false );
+				ProjectWindow.ViewsContainer.SelectView( selectAssetTopology: true );
 				ProjectWindow.ViewsContainer.ResetControls( );
 				ProjectWindow.MainMenu.ValidateMenuCategories( );
 			}

@@ -2,7 +2,6 @@ using Architect.ArchitectureLevels;
 using Architect.ArchitectureLevels.DeviceComponents;
 using Architect.Dialogs;
 using Architect.Help;
-using Architect.File;
 using Architect.TableSources.DtmCatalog;
 using Architect.Windows;
 using FdtCore;

@@ -1,7 +1,6 @@
 using Architect.BaseObjects;
 using Architect.Enums;
 using Architect.FrameworkExtensions;
-using Architect.FrameworkExtensions.Collections.Generic;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

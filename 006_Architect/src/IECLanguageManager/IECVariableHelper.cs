@@ -1,6 +1,5 @@
 using Architect.Enums;
 using Architect.FrameworkExtensions;
-using Architect.FrameworkExtensions.Collections.Generic;
 using System;
 
 namespace Architect.IECLanguageManager

@@ -1,8 +1,6 @@
 using Architect.BaseObjects;
 using Architect.Enums;
-using Architect.Helpers.Common;
 using Architect.IECLanguageManager;
-using Architect.Language;
 using Architect.Properties;
 using System.Collections.Generic;
 using static Architect.ZENRIMEX.CodeBuilder;

@@ -1,8 +1,6 @@
 using Architect.BaseObjects;
 using Architect.Enums;
-using Architect.Helpers.Common;
 using Architect.IECLanguageManager;
-using Architect.Language;
 using Architect.Properties;
 using System;
 using System.Collections.Generic;

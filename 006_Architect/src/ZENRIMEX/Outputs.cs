@@ -1,6 +1,5 @@
 using Architect.BaseObjects;
 using Architect.Enums;
-using Architect.Helpers.Common;
 using Architect.IECLanguageManager;
 using System.Collections.Generic;
 using static Architect.ZENRIMEX.CodeBuilder;

@@ -17,7 +17,6 @@ namespace Architect.ArchitectureLevels.DeviceComponents
     using Architect.Interfaces;
     using Architect.MemoryAllocation;
     using Architect.Networks;
-    using Architect.ViewModels;
     using FrameworkExtensions;
 
     /// <summary>

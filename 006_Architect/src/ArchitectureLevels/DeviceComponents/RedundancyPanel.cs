@@ -2,7 +2,6 @@ using Architect.BaseObjects;
 using Architect.BaseObjects.TcpNetwork;
 using Architect.Enums;
 using Architect.Networks;
-using Architect.PlcModules.BackPlanesModules;
 using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization;

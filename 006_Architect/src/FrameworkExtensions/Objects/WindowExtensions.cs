@@ -9,19 +9,19 @@ namespace Architect.FrameworkExtensions.Objects
     /// Holds attached properties for custom window templates: button texts and visibility, button
     /// alignment, bottom background, dragging and thumb-based resizing.
     /// </summary>
-    public class WindowExtensions : Window
+    public static class WindowExtensions
     {
         #region Action Button Text Property
 
         public static readonly DependencyProperty ActionButtonTextProperty =
            DependencyProperty.RegisterAttached("ActionButtonText", typeof(string), typeof(WindowExtensions), new PropertyMetadata("OK"));
 
-        public static string GetActionButtonText(DependencyObject dpObj)
+        public static string GetActionButtonText(this DependencyObject dpObj)
         {
             return (string)dpObj.GetValue(ActionButtonTextProperty);
         }
 
-        public static void SetActionButtonText(DependencyObject dpObj, string value)
+        public static void SetActionButtonText(this DependencyObject dpObj, string value)
         {
             dpObj.SetValue(ActionButtonTextProperty, value);
         }
@@ -51,22 +51,22 @@ namespace Architect.FrameworkExtensions.Objects
 
         #endregion
 
-        public static string GetCancelButtonText(DependencyObject dpObj)
+        public static string GetCancelButtonText(this DependencyObject dpObj)
         {
             return (string)dpObj.GetValue(CancelButtonTextProperty);
         }
 
-        public static Visibility GetCancelButtonVisibility(DependencyObject dpObj)
+        public static Visibility GetCancelButtonVisibility(this DependencyObject dpObj)
         {
             return (Visibility)dpObj.GetValue(CancelButtonVisibilityProperty);
         }
 
-        public static void SetCancelButtonVisibility(DependencyObject dpObj, Visibility value)
+        public static void SetCancelButtonVisibility(this DependencyObject dpObj, Visibility value)
         {
             dpObj.SetValue(CancelButtonVisibilityProperty, value);
         }
 
-        public static void SetCancelButtonText(DependencyObject dpObj, string value)
+        public static void SetCancelButtonText(this DependencyObject dpObj, string value)
         {
             dpObj.SetValue(CancelButtonTextProperty, value);
         }

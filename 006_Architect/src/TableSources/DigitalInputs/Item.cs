@@ -1,13 +1,8 @@
 using Architect.ArchitectureLevels.DeviceComponents;
 using Architect.Enums;
 using Architect.FrameworkExtensions.DataAnnotations;
-using Architect.FrameworkExtensions.Mvvm;
-using Architect.FrameworkExtensions.Shared;
 using Architect.Networks;
 using Architect.Properties;
-using Architect.Projects;
-using Architect.Resources.Assets.Styles.Templates.DigitalInputs.Controls;
-using Architect.Resources.Assets.Styles.Templates.DigitalInputs.Pages;
 using Architect.ZENRIMEX;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;

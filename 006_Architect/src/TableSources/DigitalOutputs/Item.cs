@@ -3,7 +3,6 @@ namespace Architect.TableSources.DigitalOutputs
     using Architect.ArchitectureLevels.DeviceComponents;
     using Architect.Enums;
     using Architect.FrameworkExtensions.DataAnnotations;
-    using Architect.FrameworkExtensions.Extensions;
     using Architect.Networks;
     using System.ComponentModel;
     using System.ComponentModel.DataAnnotations;

@@ -3,8 +3,6 @@ namespace Architect.TableSources.DigitalOutputs
     using Architect.ArchitectureLevels;
     using Architect.ArchitectureLevels.DeviceComponents;
     using Architect.Enums;
-    using Architect.FrameworkExtensions.Extensions;
-    using Architect.Model;
     using System.Collections.Generic;
     using System.Collections.ObjectModel;
     using System.Linq;

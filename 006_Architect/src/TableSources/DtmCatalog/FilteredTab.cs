@@ -1,5 +1,3 @@
-using Architect.FrameworkExtensions.DataGridDataSource.Tab;
-using Architect.FrameworkExtensions.Threading;
 using Architect.Interfaces;
 using Architect.Properties;
 using FdtCore.Catalog;

@@ -2,8 +2,6 @@
 
 using FdtCore.Catalog;
 using Architect.BaseObjects;
-using Architect.BaseObjects.ToolObjects;
-using Architect.Converters;
 using Architect.Properties;
 using System;
 using System.Collections.Generic;

@@ -3,7 +3,6 @@ namespace Architect.TableSources.Profibus
     using Architect.ArchitectureLevels.DeviceComponents;
     using Architect.Enums;
     using Architect.FrameworkExtensions.DataAnnotations;
-    using Architect.Files;
     using Architect.IECLanguageManager;
     using Architect.Networks;
     using Architect.Properties;
