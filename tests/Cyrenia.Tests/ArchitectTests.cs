@@ -14,14 +14,12 @@ using Xunit;
 namespace Cyrenia.Tests
 {
     /// <summary>
-    /// Cyrenia (006): the parts that run without WPF. Under Mono, Cyrenia.exe's WPF types cannot load,
-    /// and the licence code scans the types of every loaded Cyrenia* assembly, so these tests load
-    /// Cyrenia.exe in an AppDomain of their own.
+    /// Cyrenia (006): the parts that run without WPF (under Mono, Cyrenia.exe's WPF types cannot load).
     /// </summary>
     public class ArchitectTests
     {
         [Fact]
-        public void EnumDescriptionsComeFromTheResourcesAndTheTabularView() => InOwnDomain(() =>
+        public void EnumDescriptionsComeFromTheResourcesAndTheTabularView()
         {
             Assert.Equal("Extension Backplane (Bus) is full.", VerificationErrorType.BusIsFull.Description());
             // The generic allocation table formats a channel alarm area with the controller's alarm type.
@@ -30,19 +28,19 @@ namespace Cyrenia.Tests
             Assert.Equal("Channel alarms (Extended) EPT", description);
             Assert.Equal("ALE", AnalogInputsChannelAlarmType.Extended.ShortDescription());
             Assert.Equal("Regulatory", AnalogInputsChannelAlarmType.Regulatory.Description());
-        });
+        }
 
         [Fact]
-        public void EveryResourceClassFindsItsResources() => InOwnDomain(() =>
+        public void EveryResourceClassFindsItsResources()
         {
             Assert.Equal("Company", Properties.License.License_Company);
             Assert.Equal("Concentration of Auxiliary Variables", Properties.ZENRIMEX.AIACodeComment_AuxiliaryArrays);
             Assert.Equal("No item selected.", Properties.FdtFrame.DtmChannelSelection_NoItemSelected);
             Assert.Null(Properties.Resources.HelpCommands_OnlineHelpUrl);
-        });
+        }
 
         [Fact]
-        public void TheRestrictionsGiveEachDeviceTheLimitsAndRacksTheRackRulesRead() => InOwnDomain(() =>
+        public void TheRestrictionsGiveEachDeviceTheLimitsAndRacksTheRackRulesRead()
         {
             var document = XmlSafeLoading.CreateDocument();
             using (XmlReader reader = XmlSafeLoading.CreateReaderXml(Properties.Resources.Restrictions))
@@ -63,10 +61,10 @@ namespace Cyrenia.Tests
                 Assert.All(device.SelectNodes("CompatibleRacks").Item(0).Attributes[0].InnerText.Split(' '),
                     rack => Assert.True(Enum.TryParse(rack, out RackType _)));
             }
-        });
+        }
 
         [Fact]
-        public void AnIPAddressIsTypedOnlyWhileItStaysADottedAddress() => InOwnDomain(() =>
+        public void AnIPAddressIsTypedOnlyWhileItStaysADottedAddress()
         {
             Assert.True(Validations.IsValidIPInput("192.168.0.", "1", string.Empty));
             Assert.True(Validations.IsValidIPInput("192.168.0.255", "7", "255"));
@@ -80,10 +78,10 @@ namespace Cyrenia.Tests
             Assert.Equal("10.0.0.1", ip.Value);
             ip.Value = string.Empty;
             Assert.Equal(string.Empty, ip.Value);
-        });
+        }
 
         [Fact]
-        public void ATcpPortIsANumberUpTo65535() => InOwnDomain(() =>
+        public void ATcpPortIsANumberUpTo65535()
         {
             var port = new VerifiableTcpPortValue { Value = "5432" };
             port.Value = "65536";
@@ -92,18 +90,18 @@ namespace Cyrenia.Tests
             Assert.Equal("5432", port.Value);
             port.Value = "65535";
             Assert.Equal("65535", port.Value);
-        });
+        }
 
         [Fact]
-        public void LeadingZerosAreRemovedFromEachPartOfAnAddress() => InOwnDomain(() =>
+        public void LeadingZerosAreRemovedFromEachPartOfAnAddress()
         {
             Assert.Equal("10.1.0.3", TcpVerifier.RemoveLeadingZeros("010.001.000.003"));
             Assert.Equal("0.0.0.0", TcpVerifier.RemoveLeadingZeros("000.0.00.0"));
             Assert.Null(TcpVerifier.RemoveLeadingZeros(null));
-        });
+        }
 
         [Fact]
-        public void TextRulesOfTheInputs() => InOwnDomain(() =>
+        public void TextRulesOfTheInputs()
         {
             Assert.True(Validations.IsValidText("Project 1"));
             Assert.False(Validations.IsValidText("a/b"));
@@ -125,35 +123,6 @@ namespace Cyrenia.Tests
             Assert.True(Validations.IsNumbersOnly(Key.NumPad7));
             Assert.True(Validations.IsNumbersOnly(Key.Back));
             Assert.False(Validations.IsNumbersOnly(Key.A));
-        });
-
-        private static void InOwnDomain(CrossAppDomainDelegate test)
-        {
-            AppDomain domain = AppDomain.CreateDomain("Cyrenia", null, AppDomain.CurrentDomain.SetupInformation);
-            try
-            {
-                // xunit's exceptions do not cross AppDomains, so a failure comes back as its text.
-                domain.SetData("test", test);
-                domain.DoCallBack(RunTest);
-                var failure = (string)domain.GetData("failure");
-                Assert.True(failure == null, failure);
-            }
-            finally
-            {
-                AppDomain.Unload(domain);
-            }
-        }
-
-        private static void RunTest()
-        {
-            try
-            {
-                ((CrossAppDomainDelegate)AppDomain.CurrentDomain.GetData("test"))();
-            }
-            catch (Exception e)
-            {
-                AppDomain.CurrentDomain.SetData("failure", e.ToString());
-            }
         }
     }
 }

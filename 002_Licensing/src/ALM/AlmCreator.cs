@@ -87,7 +87,7 @@ namespace Licensing.ALM
                 IEnumerable<int> proFeaturesId =
                     from assembly in AppDomain.CurrentDomain.GetAssemblies()
                     where IsInternalAssemblyName(assembly.FullName)
-                    from type in assembly.GetTypes()
+                    from type in assembly.GetLoadableTypes()
                     where licensedFeatureType.IsAssignableFrom(type) && IsValidLicensedFeature(type)
                     select Activator.CreateInstance(type) as ILicensedFeature into feature
                     select feature.FeatureId;
