@@ -327,7 +327,7 @@ namespace Architect.Devdesc
         /// </summary>
         /// <param name="xmlElement">Section that contains categories</param>
         /// <returns>List of categories</returns>
-        public static IEnumerable<int> GetCategories(IXPathNavigable xmlElement)
+        public static IEnumerable<int> GetCategories(this IXPathNavigable xmlElement)
         {
             // The "as" cast gives null for any IXPathNavigable that is not an XmlElement, so the
             // call throws NullReferenceException. Matching is recursive, so Category tags at any
@@ -352,7 +352,7 @@ namespace Architect.Devdesc
         /// </summary>
         /// <param name="xmlElement">Section that contains categories</param>
         /// <returns>List of types</returns>
-        public static IEnumerable<int> GetTypes(IXPathNavigable xmlElement)
+        public static IEnumerable<int> GetTypes(this IXPathNavigable xmlElement)
         {
             // Same rules as GetCategories, but for Type tags found at any depth, including Type
             // tags nested inside unrelated child sections.
@@ -430,7 +430,7 @@ namespace Architect.Devdesc
         /// <param name="xmlElement">Name</param>
         /// <param name="tagName">Tag name</param>
         /// <returns>Enumerable text</returns>
-        public static IEnumerable<string> GetXmlTextTag(IXPathNavigable xmlElement, string tagName)
+        public static IEnumerable<string> GetXmlTextTag(this IXPathNavigable xmlElement, string tagName)
         {
             // Only elements whose first child is a text node are yielded, so an element that is
             // empty or starts with a comment or child element is skipped. InnerText still
@@ -451,7 +451,7 @@ namespace Architect.Devdesc
         /// <param name="xmlElement">Name</param>
         /// <param name="tagsNames">Tags names</param>
         /// <returns>Enumerable text</returns>
-        public static IEnumerable<string> GetXmlTextTag(IXPathNavigable xmlElement, params string[] tagsNames)
+        public static IEnumerable<string> GetXmlTextTag(this IXPathNavigable xmlElement, params string[] tagsNames)
         {
             if (tagsNames != null && tagsNames.Any())
             {
@@ -482,7 +482,7 @@ namespace Architect.Devdesc
         /// </summary>
         /// <param name="xmlElement">Parent node</param>
         /// <returns>Enumerable element</returns>
-        public static IEnumerable<XmlElement> GetParameterElements(IXPathNavigable xmlElement)
+        public static IEnumerable<XmlElement> GetParameterElements(this IXPathNavigable xmlElement)
         {
             var elements = GetElementsByTagName(xmlElement, ParameterTagName);
             foreach (var element in elements)
@@ -500,7 +500,7 @@ namespace Architect.Devdesc
         /// <param name="xmlElement">Parent node</param>
         /// <param name="parameterId">Parameter Id</param>
         /// <returns>Enumerable element</returns>
-        public static IEnumerable<XmlElement> GetParameterElements(IXPathNavigable xmlElement, long parameterId)
+        public static IEnumerable<XmlElement> GetParameterElements(this IXPathNavigable xmlElement, long parameterId)
         {
             // Every Parameter that has a ParameterId attribute is parsed before filtering, so one
             // non-numeric ParameterId throws FormatException even when a different id is sought.
@@ -525,7 +525,7 @@ namespace Architect.Devdesc
         /// <param name="xmlElement">Xml node category</param>
         /// <param name="categoriesToMatch">All the categories to look in xmlElement</param>
         /// <returns>True if the xmlElement node contains all the categoriesToMatch</returns>
-        public static bool ContainsCategories(IXPathNavigable xmlElement, params int[] categoriesToMatch)
+        public static bool ContainsCategories(this IXPathNavigable xmlElement, params int[] categoriesToMatch)
         {
             var allCategories = GetCategories(xmlElement);
             // allCategories is a lazy iterator, so ToArray re-reads the XML for every category
@@ -541,7 +541,7 @@ namespace Architect.Devdesc
         /// </summary>
         /// <param name="xmlElement">Xml node to search in</param>
         /// <returns>Number of slots</returns>
-        public static int GetNumberOfSlots(IXPathNavigable xmlElement)
+        public static int GetNumberOfSlots(this IXPathNavigable xmlElement)
         {
             // Only the first parameter with this id is used, searched at any depth below the
             // element.
@@ -566,7 +566,7 @@ namespace Architect.Devdesc
         /// <param name="xmlElement">Xml node to search in</param>
         /// <param name="useCurrentConsumption">Flag to know whether to use current or max consumption</param>
         /// <returns>Device current consumption</returns>
-        public static int GetCurrentConsumption(IXPathNavigable xmlElement, bool useCurrentConsumption = true)
+        public static int GetCurrentConsumption(this IXPathNavigable xmlElement, bool useCurrentConsumption = true)
         {
             // 0 is returned when no matching parameter exists.
             var currentConsumption = 0;
@@ -589,7 +589,7 @@ namespace Architect.Devdesc
         /// </summary>
         /// <param name="xmlElement">Parant node containin the input tag</param>
         /// <returns>Data type for the diagnostic tag, an empty string if the attribute was not found</returns>
-        public static string GetDiagnosticType(IXPathNavigable xmlElement)
+        public static string GetDiagnosticType(this IXPathNavigable xmlElement)
         {
             if (xmlElement != null)
             {
@@ -610,7 +610,7 @@ namespace Architect.Devdesc
         /// </summary>
         /// <param name="xmlElement">Parant node containin the input tag</param>
         /// <returns>Size for the diagnostic tag, -1 if the attribute was not found</returns>
-        public static int GetDiagnosticSize(IXPathNavigable xmlElement)
+        public static int GetDiagnosticSize(this IXPathNavigable xmlElement)
         {
             if (xmlElement != null)
             {
@@ -652,7 +652,7 @@ namespace Architect.Devdesc
         /// </summary>
         /// <param name="xmlElement">XmlElement to search the interfaces in</param>
         /// <returns>Collection of hardware interface objects</returns>
-        public static IEnumerable<HardwareInterface> GetDeviceInterfaces(IXPathNavigable xmlElement)
+        public static IEnumerable<HardwareInterface> GetDeviceInterfaces(this IXPathNavigable xmlElement)
         {
             var rootElement = GetElementsByTagName(xmlElement, DeviceTagName);
             if (rootElement != null && rootElement.Any())
@@ -670,7 +670,7 @@ namespace Architect.Devdesc
         /// </summary>
         /// <param name="xmlElement">XmlElement to search the interfaces in</param>
         /// <returns>Collection of hardware interface objects</returns>
-        public static IEnumerable<HardwareInterface> GetInterfaces(IXPathNavigable xmlElement)
+        public static IEnumerable<HardwareInterface> GetInterfaces(this IXPathNavigable xmlElement)
         {
             var connectorNodes = GetConnectors(xmlElement);
 
@@ -691,7 +691,7 @@ namespace Architect.Devdesc
         /// </summary>
         /// <param name="xmlElement">XmlElement to search the internal modules in</param>
         /// <returns>Collection of internal modules</returns>
-        public static IEnumerable<InternalModule> GetInternalModules(IXPathNavigable xmlElement)
+        public static IEnumerable<InternalModule> GetInternalModules(this IXPathNavigable xmlElement)
         {
             // Only the first Modules element is read; any further Modules sections are ignored.
             var internalModulesElements = GetElementsByTagName(xmlElement, ModulesTagName);
@@ -772,7 +772,7 @@ namespace Architect.Devdesc
         /// </summary>
         /// <param name="xmlElement">Xml parent node containing the 'Strings' tag</param>
         /// <returns>Enumerable strings</returns>
-        public static IDictionary<string, Language> GetStrings(IXPathNavigable xmlElement)
+        public static IDictionary<string, Language> GetStrings(this IXPathNavigable xmlElement)
         {
             var stringsElements = new Dictionary<string, Language>();
 
@@ -797,7 +797,7 @@ namespace Architect.Devdesc
         /// </summary>
         /// <param name="xmlElement">Xml parent node containing the 'Types' tag</param>
         /// <returns>Enumerable string compound structures</returns>
-        public static IDictionary<string, StructType> GetStructTypes(IXPathNavigable xmlElement)
+        public static IDictionary<string, StructType> GetStructTypes(this IXPathNavigable xmlElement)
         {
             var structTypes = new Dictionary<string, StructType>();
 
@@ -821,7 +821,7 @@ namespace Architect.Devdesc
         /// </summary>
         /// <param name="xmlElement">Xml parent node containing the 'Types' tag</param>
         /// <returns>Enumerable enum types</returns>
-        public static IDictionary<string, EnumType> GetEnumTypes(IXPathNavigable xmlElement)
+        public static IDictionary<string, EnumType> GetEnumTypes(this IXPathNavigable xmlElement)
         {
             var enumTypes = new Dictionary<string, EnumType>();
 
@@ -968,8 +968,8 @@ namespace Architect.Devdesc
                             ? ipMethodParameter.DefaultValue
                             : "0";
 
-            // Matching is an exact, case-sensitive string comparison. If nothing matches,
-            // FirstOrDefault passes null as the active method.
+            // Matching is an exact, case-sensitive string comparison. If nothing matches, an
+            // empty name is passed, so no method is selected.
             var activeIpAddressingMethod = addressingMethods.Where(method => method.Value == ipMethodsDefaultValue).Select(method => method.Name);
             var nonActiveIpAddress = ParseIPAddressValue(nonActivePlcAIpAddressParameterValue);
             var activePlcBIpAddress = ParseIPAddressValue(activePlcBIpAddressParameterValue);
@@ -977,7 +977,7 @@ namespace Architect.Devdesc
 
             return new HalfClusterNetwork(
                 addressingMethods,
-                activeIpAddressingMethod.FirstOrDefault(),
+                activeIpAddressingMethod.FirstOrDefault() ?? string.Empty,
                 ipAddressDefault,
                 nonActiveIpAddress,
                 activePlcBIpAddress,

@@ -7,7 +7,6 @@ using System.Text.RegularExpressions;
 using System.Xml;
 using System.Xml.XPath;
 using Architect.ArchitectureLevels;
-using Architect.ConfigFilesManipulation;
 using Architect.Devdesc;
 using Architect.Enums;
 
@@ -744,7 +743,7 @@ namespace Architect.BaseObjects.Library
             {
                 cpu.DeviceType = LibraryDeviceType.NextoRemoteHead;
                 cpu.Level = LevelType.IOLevel;
-                cpu.LibraryCategory = LibraryCategories.ControllersNextoCategoryName;
+                cpu.LibraryCategory = LibraryCategories.RemoteCategoryIdentifier;
                 NextoRemotes.Add(cpu);
             }
             else
