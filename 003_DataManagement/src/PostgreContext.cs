@@ -132,7 +132,7 @@ namespace DataManagement
                     }
                 }
             }
-            catch (System.Net.Sockets.SocketException e)
+            catch (NpgsqlException e)
             {
                 ErrorDetails = e.Message;
                 exists = null;
@@ -165,7 +165,7 @@ namespace DataManagement
                     }
                 }
             }
-            catch (System.Net.Sockets.SocketException e)
+            catch (NpgsqlException e)
             {
                 ErrorDetails = e.Message;
             }

@@ -66,14 +66,14 @@ namespace DataManagement.CommonData
         /// Uses a temporary connection with an empty last environment argument; it does not change
         /// the current connection context.
         /// </summary>
-        public bool TestConnection(IPAddress serverAddress, int port, string user, string pass)
+        public bool TestConnection(IPAddress ipAddress, int port, string user, string securePassword)
         {
-            IDatabaseContext databaseContext = new PostgreContext(RemoteEnvironment.Create(serverAddress, port, user, pass, string.Empty));
+            IDatabaseContext databaseContext = new PostgreContext(RemoteEnvironment.Create(ipAddress, port, user, securePassword, string.Empty));
             bool result = databaseContext.TestConnection();
 
             if (!string.IsNullOrEmpty(databaseContext.ErrorDetails))
             {
-                string errorMessage = string.Format(CultureInfo.CurrentCulture, Resources.ServerContext_ServerNotFound, serverAddress, port);
+                string errorMessage = string.Format(CultureInfo.CurrentCulture, Resources.ServerContext_ServerNotFound, ipAddress, port);
                 // The sender is null here, unlike the other error reports.
                 this.DataHandlingError?.Invoke(null, new DataHandlingErrorEventArgs(errorMessage, databaseContext.ErrorDetails, ConnectionStrategy.Server));
             }

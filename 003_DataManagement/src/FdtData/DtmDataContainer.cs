@@ -20,9 +20,7 @@ namespace DataManagement.FdtData
         private Dictionary<string, DtmDataRecord> dataBlocks;
 
         private Dictionary<string, DtmDataRecord> dataBlocksToRemove;
-        /// <summary>
-        /// Not a data member, so the format id is not serialized with the container.
-        /// </summary>
+        [DataMember]
         private Guid formatId;
 
         public DtmDataContainer()
@@ -156,11 +154,10 @@ namespace DataManagement.FdtData
             return dataBlocks.ContainsKey(key);
         }
 
-        internal void Load(Guid dtmId, Server.IFilterDataRepository<Server.DtmDataItem> dtmDataRepository, Server.IParentDataRepository<byte[]> binariesRepository)
+        internal void Load(Guid dtmId, Guid loadedFormatId, Server.IFilterDataRepository<Server.DtmDataItem> dtmDataRepository, Server.IParentDataRepository<byte[]> binariesRepository)
         {
+            formatId = loadedFormatId;
             DtmDataBlocksRepository = dtmDataRepository;
-            // Null when the repository cannot delete; Save then fails as soon as a pending removal
-            // matches.
             DtmDataDeleteHandler = dtmDataRepository as Server.IDeleteDataRepository;
 
             foreach (Server.DtmDataItem dataItem in DtmDataBlocksRepository.GetAll(dtmId))
@@ -200,6 +197,7 @@ namespace DataManagement.FdtData
         internal void SetData(DtmDataContainer dataContainerFromFile)
         {
             // Replaces all blocks with clones; pending removals are left as they were.
+            formatId = dataContainerFromFile.formatId;
             dataBlocks = dataContainerFromFile.dataBlocks.
                 ToDictionary(entry => entry.Key, entry => (DtmDataRecord)entry.Value.Clone());
         }

@@ -90,7 +90,7 @@ namespace DataManagement.FdtData
             }
         }
 
-        internal void Load(Server.IParentDataRepository<byte[]> binariesRepository, Server.IParentDataRepository<string> xmlRepository, Server.IFilterDataRepository<Server.DtmDataItem> dtmDataRepository)
+        internal void Load(Guid formatId, Server.IParentDataRepository<byte[]> binariesRepository, Server.IParentDataRepository<string> xmlRepository, Server.IFilterDataRepository<Server.DtmDataItem> dtmDataRepository)
         {
             BinariesRepository = binariesRepository;
             XmlRepository = xmlRepository;
@@ -103,7 +103,7 @@ namespace DataManagement.FdtData
 
             // Blocks are loaded under the same DTM Id and share the binaries repository with the
             // record.
-            dataBlocksContainer.Load(Id, dtmDataRepository, binariesRepository);
+            dataBlocksContainer.Load(Id, formatId, dtmDataRepository, binariesRepository);
         }
 
         internal bool Save(Server.IParentDataRepository<byte[]> binariesRepository, Server.IParentDataRepository<string> xmlRepository, Server.IFilterDataRepository<Server.DtmDataItem> dtmDataRepository)

@@ -31,11 +31,15 @@ namespace DataManagement.FdtData
         }
 
         /// <summary>
-        /// A project id that is not open here throws KeyNotFoundException.
+        /// A project that is not open here (never opened, or released) has nothing to restore.
         /// </summary>
         private void Restore(Guid projectId)
         {
-            ProjectRecord data = this.projects[projectId];
+            if (!this.projects.TryGetValue(projectId, out ProjectRecord data))
+            {
+                return;
+            }
+
             FdtPersistency persistency = new FdtPersistency(data.Id, data, this.connectionContext.GetSavingSummary());
 
             persistency.RestoreData();

@@ -117,7 +117,7 @@ namespace DataManagement.FdtData
             foreach (DtmItem dtmEntry in this.DtmsRepository.GetAll(this.Id))
             {
                 DtmRecord newDtm = this.dtmsContainer.Add(dtmEntry.Id);
-                newDtm.Load(this.BinariesRepository, this.XmlRepository, this.DtmDataRepository);
+                newDtm.Load(dtmEntry.FormatId, this.BinariesRepository, this.XmlRepository, this.DtmDataRepository);
             }
         }
 

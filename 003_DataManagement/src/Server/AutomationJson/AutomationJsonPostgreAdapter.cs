@@ -77,7 +77,7 @@ namespace DataManagement.Server.AutomationJson
             }
           }
         }
-        catch (System.Net.Sockets.SocketException exception)
+        catch (NpgsqlException exception)
         {
           this.context.ErrorDetails = exception.Message;
         }

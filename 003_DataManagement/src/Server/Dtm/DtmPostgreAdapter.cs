@@ -82,7 +82,7 @@ namespace DataManagement.Server.Dtm
           }
 
         }
-        catch (System.Net.Sockets.SocketException exception)
+        catch (NpgsqlException exception)
         {
           this.context.ErrorDetails = exception.Message;
         }

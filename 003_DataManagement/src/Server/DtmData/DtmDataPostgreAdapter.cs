@@ -62,7 +62,7 @@ namespace DataManagement.Server.DtmData
                         }
                     }
                 }
-                catch (SocketException exception)
+                catch (NpgsqlException exception)
                 {
                     this.context.ErrorDetails = exception.Message;
                 }
@@ -99,7 +99,7 @@ namespace DataManagement.Server.DtmData
                         }
                     }
                 }
-                catch (SocketException exception)
+                catch (NpgsqlException exception)
                 {
                     this.context.ErrorDetails = exception.Message;
                 }

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace DataManagement.Server.DtmData
 {
-    internal class DtmDataRepository : IFilterDataRepository<DtmDataItem>
+    internal class DtmDataRepository : IFilterDataRepository<DtmDataItem>, IDeleteDataRepository
     {
         private readonly DtmDataPostgreAdapter commandsAdapter;
 

@@ -103,7 +103,7 @@ namespace DataManagement.Server.FdtBinary
                         }
                     }
                 }
-                catch (SocketException exception)
+                catch (NpgsqlException exception)
                 {
                     this.context.ErrorDetails = exception.Message;
                 }
@@ -141,7 +141,7 @@ namespace DataManagement.Server.FdtBinary
                         }
                     }
                 }
-                catch (SocketException exception)
+                catch (NpgsqlException exception)
                 {
                     this.context.ErrorDetails = exception.Message;
                 }

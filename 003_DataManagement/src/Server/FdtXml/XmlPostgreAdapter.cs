@@ -102,7 +102,7 @@ namespace DataManagement.Server.FdtXml
                         }
                     }
                 }
-                catch (SocketException exception)
+                catch (NpgsqlException exception)
                 {
                     this.context.ErrorDetails = exception.Message;
                 }
@@ -140,7 +140,7 @@ namespace DataManagement.Server.FdtXml
                         }
                     }
                 }
-                catch (SocketException exception)
+                catch (NpgsqlException exception)
                 {
                     this.context.ErrorDetails = exception.Message;
                 }

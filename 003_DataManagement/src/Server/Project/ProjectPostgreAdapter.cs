@@ -79,7 +79,7 @@ namespace DataManagement.Server.Project
             }
           }
         }
-        catch (System.Net.Sockets.SocketException exception)
+        catch (NpgsqlException exception)
         {
           this.context.ErrorDetails = exception.Message;
         }
@@ -121,7 +121,7 @@ namespace DataManagement.Server.Project
             }
           }
         }
-        catch (System.Net.Sockets.SocketException exception)
+        catch (NpgsqlException exception)
         {
           this.context.ErrorDetails = exception.Message;
         }
@@ -177,7 +177,7 @@ namespace DataManagement.Server.Project
           }
 
         }
-        catch (System.Net.Sockets.SocketException exception)
+        catch (NpgsqlException exception)
         {
           this.context.ErrorDetails = exception.Message;
         }

@@ -68,7 +68,7 @@ namespace DataManagement.Server.Topology
                     }
                 }
             }
-            catch (System.Net.Sockets.SocketException e)
+            catch (NpgsqlException e)
             {
                 context.ErrorDetails = e.Message;
             }
