@@ -13,6 +13,11 @@ namespace OEMFDTContainer.Runtime
     {
         /// <summary>Raised when the content of the catalogue has changed, as after an update.</summary>
         public event DTMCatalogChangedEventHandler Changed;
+
+        internal void OnChanged(object sender)
+        {
+            Changed?.Invoke(sender);
+        }
     }
 
     /// <summary>
@@ -65,6 +70,9 @@ namespace OEMFDTContainer.Runtime
             public BusCategory[] RequiredProtocols { get; set; }
 
             public BusCategory[] SupportedProtocols { get; set; }
+
+            /// <summary>What the device measures or does, such as Pressure or RemoteIO.</summary>
+            public string[] DeviceClassifications { get; set; }
         }
     }
 
@@ -87,6 +95,10 @@ namespace OEMFDTContainer.Runtime
     public class GeneralDeviceIdentificationInfo
     {
         public IdentificationValue ProtocolID { get; set; }
+
+        public IdentificationValue IdManufacturer { get; set; }
+
+        public IdentificationValue IdDeviceType { get; set; }
     }
 
     /// <summary>A device found on a bus.</summary>
@@ -105,7 +117,10 @@ namespace OEMFDTContainer.Runtime
 
     public enum ResultRatingEnum
     {
-        FdtMatchDeviceNoMatch
+        FdtMatchDeviceNoMatch,
+
+        /// <summary>The device type's vendor and name are those the device reports.</summary>
+        FdtMatchDeviceExact
     }
 
     public class MatchingDeviceResult

@@ -136,6 +136,26 @@ namespace OEMFDTContainer.Runtime
         public event DTMTransferFinishedEventHandler DTMDownloadFinished;
 
         public event DTMTransferFinishedEventHandler DTMUploadFinished;
+
+        internal void OnChanged(object sender, string dtmId, bool parameter)
+        {
+            (parameter ? DTMParameterChanged : DTMChanged)?.Invoke(sender, dtmId);
+        }
+
+        internal void OnStateChanged(object sender, string dtmId, DTMStateEnum state)
+        {
+            DTMStateChanged?.Invoke(sender, dtmId, state, null);
+        }
+
+        internal void OnProgress(object sender, string dtmId, int progress, string message)
+        {
+            DTMProgress?.Invoke(sender, dtmId, progress, message, true);
+        }
+
+        internal void OnTransferFinished(object sender, string dtmId, bool upload, bool success)
+        {
+            (upload ? DTMUploadFinished : DTMDownloadFinished)?.Invoke(sender, dtmId, success);
+        }
     }
 
     /// <summary>
@@ -189,6 +209,9 @@ namespace OEMFDTContainer.Runtime
     {
         /// <summary>The functions the DTM offers; null when it offers none.</summary>
         FunctionInfo DTMFunctions { get; }
+
+        /// <summary>Runs one of the DTM's functions, as a user interface it opens.</summary>
+        void ExecuteFunction(FunctionItem function);
     }
 
     public interface IDTMProxy : IDisposable, IProxyBaseFunctions

@@ -11,7 +11,7 @@ namespace OEMFDTContainer.Runtime
         /// <param name="configuration">The framework configuration XML text.</param>
         public static IRuntimeFrame CreateRuntimeFrame(string configuration)
         {
-            throw new NotImplementedException("The stand-in runtime frame is not written yet.");
+            return new RuntimeFrame(configuration);
         }
     }
 
@@ -89,6 +89,11 @@ namespace OEMFDTContainer.Runtime
     public class FrameProjectEvents
     {
         public event ProgressEventHandler Progress;
+
+        internal void OnProgress(object sender, ProgressEventArgs.ProgressType type, int progress, bool show)
+        {
+            Progress?.Invoke(sender, new ProgressEventArgs(type, progress, show));
+        }
     }
 
     public class ProgressEventArgs : EventArgs

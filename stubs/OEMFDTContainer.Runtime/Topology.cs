@@ -17,6 +17,16 @@ namespace OEMFDTContainer.Runtime
         public event TopologyNodeMovedEventHandler NodeMoved;
 
         public event TopologyNodeEventHandler NodeRemoved;
+
+        internal void OnNodeAdded(object sender, string nodeId, string parentNodeId)
+        {
+            NodeAdded?.Invoke(sender, nodeId, parentNodeId);
+        }
+
+        internal void OnNodeRemoved(object sender, string nodeId, string parentNodeId)
+        {
+            NodeRemoved?.Invoke(sender, nodeId, parentNodeId);
+        }
     }
 
     /// <summary>
@@ -70,8 +80,10 @@ namespace OEMFDTContainer.Runtime
         string GetCommChannelLabel(string parentNodeId);
     }
 
+    /// <summary>A communication channel of the environment itself, at the root.</summary>
     public interface ICommChannelNode : ITopologyNode
     {
+        BusCategory[] SupportedProtocols { get; }
     }
 
     public class ImportBehavior

@@ -11,11 +11,19 @@ namespace Fdt
     }
 
     /// <summary>
-    /// Standard applications of DTM functions. The members come with the menu template that names
-    /// them.
+    /// Standard applications of DTM functions, as the menu template names them.
     /// </summary>
     public enum ApplicationId
     {
+        Configuration,
+        Diagnosis,
+        OfflineParameterize,
+        OnlineParameterize,
+        Observe,
+        Force,
+        OfflineCompare,
+        OnlineCompare,
+        AuditTrail
     }
 }
 
@@ -29,7 +37,8 @@ namespace Fdt.Dtm
         Communication,
         CommChannel,
         Master,
-        BlockTypeManager
+        BlockTypeManager,
+        CompositeDevice
     }
 }
 
