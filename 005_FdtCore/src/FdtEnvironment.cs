@@ -103,7 +103,7 @@ namespace FdtCore
                 ShutdownRuntime(force);
                 if (force)
                 {
-                    string.Format(CultureInfo.InvariantCulture, "{0} WARNING: {1}", "FdtCore", "SHUTDOWN WAS FORCED!");
+                    System.Diagnostics.Trace.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0} WARNING: {1}", "FdtCore", "SHUTDOWN WAS FORCED!"));
                 }
             }
             catch (RuntimeFrameException)

@@ -48,9 +48,9 @@ namespace FdtCore
 
         private static bool OnFileRequired(object sender, FileEventArgs e)
         {
-            // Requires a subscriber; a null event throws NullReferenceException. With several
-            // handlers, only the last one's result is returned.
-            return FileRequired(sender, e);
+            // Without a subscriber no file is chosen. With several handlers, only the last one's
+            // result is returned.
+            return FileRequired?.Invoke(sender, e) ?? false;
         }
     }
 }

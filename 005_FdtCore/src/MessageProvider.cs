@@ -112,9 +112,9 @@ namespace FdtCore
 
         private static MessageBoxResult OnReportMessage(object sender, ReportMessageEventArgs e)
         {
-            // Requires a subscriber; a null event throws NullReferenceException. With several
-            // handlers, only the last one's result is returned.
-            return ReportMessage(sender, e);
+            // Without a subscriber nobody answers, which gives None. With several handlers, only
+            // the last one's result is returned.
+            return ReportMessage?.Invoke(sender, e) ?? MessageBoxResult.None;
         }
     }
 }

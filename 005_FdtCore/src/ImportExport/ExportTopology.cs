@@ -1,4 +1,3 @@
-using FdtCore.Framework;
 using FdtCore.Project;
 using OEMFDTContainer.Runtime;
 using OEMFDTContainer.Runtime.Exceptions;

@@ -12,7 +12,6 @@ using OEMFDTContainer.Runtime.Exceptions;
 using OEMFDTContainer.Runtime.Parameter.NonForGui;
 using OEMFDTContainer.Runtime.ValueData;
 using FdtCore.Commands;
-using FdtCore.Framework;
 using FdtCore.Project;
 using FdtCore.Properties;
 

@@ -53,7 +53,9 @@ namespace FdtCore.LogEvents
                   {LogEventTypeEnum.AuditTrail, MessageBoxImage.Asterisk},
                   {LogEventTypeEnum.Warning, MessageBoxImage.Exclamation},
                   {LogEventTypeEnum.Error, MessageBoxImage.Hand},
-                  {LogEventTypeEnum.FatalError, MessageBoxImage.Hand}
+                  {LogEventTypeEnum.FatalError, MessageBoxImage.Hand},
+                  {LogEventTypeEnum.Trace, MessageBoxImage.Asterisk},
+                  {LogEventTypeEnum.DtmLogEntry, MessageBoxImage.Hand}
               };
 
         public static event LogEventHandler ReportLog;
@@ -108,9 +110,8 @@ namespace FdtCore.LogEvents
 
         private static void OnLogReported(object sender, LogEventArgs e)
         {
-            // Throws NullReferenceException when nothing has subscribed to ReportLog, so a
-            // subscriber must be attached before the first Report call.
-            ReportLog(sender, e);
+            // Without a subscriber the entry is dropped.
+            ReportLog?.Invoke(sender, e);
         }
     }
 }

@@ -11,7 +11,7 @@ namespace FdtCore.Project
 		{
 		}
 
-		public DtmChannel? SelectedChannel { get; set; } = null;
+		public DtmChannel SelectedChannel { get; set; } = null;
 	}
 
 	public class DtmChannel

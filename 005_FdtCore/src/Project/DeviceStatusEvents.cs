@@ -98,7 +98,7 @@ namespace FdtCore.Project
 
             // When the DTM is not in the topology, item is null here and the report is still
             // raised with a null item.
-            if (error is not null)
+            if (!(error is null))
             {
                 MessageProvider.Report(sender, item, Properties.Resources.Shared_DeviceMessage, error.Description, "", MessageBoxImage.Error, MessageBoxButton.OK);
             }

@@ -659,7 +659,7 @@ namespace FdtCore.Project
 
       // Removal is also blocked while a long operation is running for this item, even when no UI
       // is open.
-      return this.LongOperation.IsRunning
+      return LongOperation.IsRunning
           ? DeviceRemovePermission.BlockedUnspecified
           : DeviceRemovePermission.Allowed;
     }
@@ -777,17 +777,17 @@ namespace FdtCore.Project
     {
       // If this item is already running the same operation, a second Upload or Download request
       // acts as a cancel request instead of starting a new transfer.
-      bool isCurrentOperation = this.LongOperation.DeviceOperation == operation;
-      bool isOtherOperationRunning = this.LongOperation.IsRunning && !isCurrentOperation;
+      bool isCurrentOperation = LongOperation.DeviceOperation == operation;
+      bool isOtherOperationRunning = LongOperation.IsRunning && !isCurrentOperation;
       if (!this.ValidateItemInCatalog() || isOtherOperationRunning)
       {
         return false;
       }
 
-      bool isOperationRunning = this.LongOperation.IsRunning && isCurrentOperation;
+      bool isOperationRunning = LongOperation.IsRunning && isCurrentOperation;
       // A progress of 0 means the transfer has not really started yet. At that point the user is
       // told to wait, and nothing is cancelled.
-      bool hasOperationStarted = this.LongOperation.Progress > 0;
+      bool hasOperationStarted = LongOperation.Progress > 0;
       if (isOperationRunning && !hasOperationStarted)
       {
         MessageProvider.Report(this, this, Resources.Shared_WaitToCancel, Resources.Shared_CannotCancelWhileStarting, string.Empty, MessageBoxImage.Asterisk, MessageBoxButton.OK);
@@ -796,7 +796,7 @@ namespace FdtCore.Project
 
       if (isOperationRunning && hasOperationStarted)
       {
-        LongOperationProvider.Update(this, true, operationId, this.LongOperation.GetCancelingOperation(operation));
+        LongOperationProvider.Update(this, true, operationId, LongOperation.GetCancelingOperation(operation));
         // The cancel runs in the background, and false is returned so the caller does not start a
         // new transfer.
         AsyncProvider.Run(() => this.CancelUploadDownloadAsync(operationId, operation));

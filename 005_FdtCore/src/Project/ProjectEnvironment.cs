@@ -131,8 +131,8 @@ namespace FdtCore.Project
 
             Identifier            = FrameProject.ProjectName;
             // With the mode name "X" this gives the resource key "DataAccessModeEnum_X", which the
-            // AccessMode property looks up.
-            AccessModeIdentifier  = string.Format(CultureInfo.InvariantCulture, AccessModeResourcePrefix, FrameProject.DataAccessMode.ToString());
+            // AccessMode property looks up: read, readwrite or exclusive.
+            AccessModeIdentifier  = string.Format(CultureInfo.InvariantCulture, AccessModeResourcePrefix, GetAccessModeName(FrameProject.DataAccessMode));
             // Saving and synchronization are off only for read-only projects; the read-write and
             // exclusive modes allow both.
             CanSave               = FrameProject.DataAccessMode != DataAccessModeEnum.DataAccessMode_ReadOnly;
@@ -363,6 +363,21 @@ namespace FdtCore.Project
             }
 
             return null;
+        }
+
+        private static string GetAccessModeName(DataAccessModeEnum accessMode)
+        {
+            switch (accessMode)
+            {
+                case DataAccessModeEnum.ReadOnly:
+                    return "read";
+                case DataAccessModeEnum.ReadWrite:
+                    return "readwrite";
+                case DataAccessModeEnum.DataAccessMode_Exclusive:
+                    return "exclusive";
+                default:
+                    return accessMode.ToString();
+            }
         }
 
         private void Project_Progress(object sender, ProgressEventArgs e)

@@ -2,7 +2,6 @@ using Fdt.Dtm.Functions;
 using Fdt.Frame.Ui;
 using OEMFDTContainer.Runtime.Callbacks;
 using DTMDialog = OEMFDTContainer.Runtime.Callbacks.DTMDialog;
-using FdtCore.Dtm;
 using System.Windows;
 
 namespace FdtCore.Project

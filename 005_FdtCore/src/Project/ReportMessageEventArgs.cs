@@ -13,7 +13,7 @@ namespace FdtCore.Project
         {
         }
 
-		public ReportMessageEventArgs(NetworkItem? item, string title, string text, string detail, MessageBoxImage icon, MessageBoxButton button)
+		public ReportMessageEventArgs(NetworkItem item, string title, string text, string detail, MessageBoxImage icon, MessageBoxButton button)
 		{
 			Item = item;
 			Title = title;
@@ -23,7 +23,7 @@ namespace FdtCore.Project
 			Button = button;
 		}
 
-		public NetworkItem? Item { get; }
+		public NetworkItem Item { get; }
 		public string Title { get; }
 		public string Text { get; }
 		public string Detail { get; }

@@ -40,12 +40,12 @@ namespace FdtCore.ScanTopology
         {
             List<MatchingDeviceResult> devices = catalog.GetMatchingDeviceResults(deviceIdentification);
 
-            // Only results rated FdtMatchDeviceNoMatch are kept here; if any exist they are
-            // offered alone and the generic fallback below is skipped.
+            // Only results that match the device are kept here; if any exist they are offered
+            // alone and the generic fallback below is skipped.
             IEnumerable<FilteringResults> filteringResult = devices.Where(device => device is Fdt1MatchingDeviceResult)
                 .Select(device => new { device, fd1Device = device as Fdt1MatchingDeviceResult })
                 .Select(c => new { eg = c, catalogDevice = c.fd1Device.IdentificationFromCatalog })
-                .Where(c => c.eg.fd1Device.ResultRating == ResultRatingEnum.FdtMatchDeviceNoMatch)
+                .Where(c => c.eg.fd1Device.ResultRating != ResultRatingEnum.FdtMatchDeviceNoMatch)
                 .Select(c => new FilteringResults(c.eg.fd1Device, c.catalogDevice.DeviceTypes));
 
             if (filteringResult.Any())

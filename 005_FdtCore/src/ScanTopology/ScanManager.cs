@@ -21,9 +21,9 @@ namespace FdtCore.ScanTopology
 			this.projectEnvironment = projectEnvironment;
 		}
 
-		public event ScanResultsEventHandler? ResultsAvailable;
+		public event ScanResultsEventHandler ResultsAvailable;
 
-		public ItemResult? Result { get; private set; }
+		public ItemResult Result { get; private set; }
 
 		/// <summary>
 		/// Subscribes the new manager to scan requests, so managers should be created through this
@@ -68,13 +68,13 @@ namespace FdtCore.ScanTopology
 			Result.RemoveUnnecessaryResults();
 		}
 
-		private ItemScanner? currentScanner;
+		private ItemScanner currentScanner;
 
 		/// <summary>
 		/// Requests whose sender is not a NetworkItem, or whose item fails the catalogue check, are
 		/// ignored.
 		/// </summary>
-		private void NetworkTopology_ScanRequested(object? sender, EventArgs e)
+		private void NetworkTopology_ScanRequested(object sender, EventArgs e)
 		{
 			if (sender is NetworkItem itemToScan)
 			{
@@ -87,7 +87,7 @@ namespace FdtCore.ScanTopology
 			}
 		}
 
-		private void Scanner_ResultFound(object? sender, ResultFoundEventArgs e)
+		private void Scanner_ResultFound(object sender, ResultFoundEventArgs e)
 		{
 			Result.AddResult(e.ChannelId, e.ScanResult);
 		}
@@ -96,7 +96,7 @@ namespace FdtCore.ScanTopology
 		/// Reloads the topology commands on every scanner step, so the available commands follow
 		/// the scan state.
 		/// </summary>
-		private void Scanner_StepChanged(object? sender, EventArgs e)
+		private void Scanner_StepChanged(object sender, EventArgs e)
 		{
 			projectEnvironment.NetworkTopology.LoadCommands();
 		}
@@ -105,7 +105,7 @@ namespace FdtCore.ScanTopology
 		/// Results are raised only when at least one device was found; ValidateResults has already
 		/// reported errors or empty results.
 		/// </summary>
-		private void Scanner_Finished(object? sender, EventArgs e)
+		private void Scanner_Finished(object sender, EventArgs e)
 		{
 			FilterResults();
 
@@ -177,7 +177,7 @@ namespace FdtCore.ScanTopology
 			return anyDevice;
 		}
 
-		public delegate void ScanResultsEventHandler(object? sender, ScanResultsEventArgs e);
+		public delegate void ScanResultsEventHandler(object sender, ScanResultsEventArgs e);
 	}
 
 	public class ScanResultsEventArgs : EventArgs
