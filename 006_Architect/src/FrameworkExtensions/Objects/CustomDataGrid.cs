@@ -22,43 +22,43 @@ namespace Architect.FrameworkExtensions.Objects
     public class CustomDataGrid : DataGrid
     {
         public static readonly DependencyProperty CheckBoxStyleProperty =
-            DependencyProperty.RegisterAttached(nameof(CheckBoxStyle), typeof(Style), typeof(CustomDataGrid), new PropertyMetadata(null));
+            DependencyProperty.RegisterAttached("CheckBoxStyle", typeof(Style), typeof(CustomDataGrid), new PropertyMetadata(null));
 
         public static readonly DependencyProperty ComboBoxStyleProperty =
-            DependencyProperty.RegisterAttached(nameof(ComboBoxStyle), typeof(Style), typeof(CustomDataGrid), new PropertyMetadata(null));
+            DependencyProperty.RegisterAttached("ComboBoxStyle", typeof(Style), typeof(CustomDataGrid), new PropertyMetadata(null));
 
         public static readonly DependencyProperty ColumnInformationProperty =
-            DependencyProperty.RegisterAttached(nameof(ColumnInformation), typeof(DataGrid), typeof(CustomDataGrid), new PropertyMetadata(null));
+            DependencyProperty.RegisterAttached("ColumnInformation", typeof(DataGrid), typeof(CustomDataGrid), new PropertyMetadata(null));
 
         public static readonly DependencyProperty EditingStringStyleProperty =
-            DependencyProperty.RegisterAttached(nameof(EditingStringStyle), typeof(Style), typeof(CustomDataGrid), new PropertyMetadata(null));
+            DependencyProperty.RegisterAttached("EditingStringStyle", typeof(Style), typeof(CustomDataGrid), new PropertyMetadata(null));
 
         public static readonly DependencyProperty EditingIntegerStyleProperty =
-            DependencyProperty.RegisterAttached(nameof(EditingIntegerStyle), typeof(Style), typeof(CustomDataGrid), new PropertyMetadata(null));
+            DependencyProperty.RegisterAttached("EditingIntegerStyle", typeof(Style), typeof(CustomDataGrid), new PropertyMetadata(null));
 
         public static readonly DependencyProperty EditingDecimalStyleProperty =
-            DependencyProperty.RegisterAttached(nameof(EditingDecimalStyle), typeof(Style), typeof(CustomDataGrid), new PropertyMetadata(null));
+            DependencyProperty.RegisterAttached("EditingDecimalStyle", typeof(Style), typeof(CustomDataGrid), new PropertyMetadata(null));
 
         public static readonly DependencyProperty EditingComboBoxStyleProperty =
-            DependencyProperty.RegisterAttached(nameof(EditingComboBoxStyle), typeof(Style), typeof(CustomDataGrid), new PropertyMetadata(null));
+            DependencyProperty.RegisterAttached("EditingComboBoxStyle", typeof(Style), typeof(CustomDataGrid), new PropertyMetadata(null));
 
         public static readonly DependencyProperty ButtonCellStyleProperty =
-            DependencyProperty.RegisterAttached(nameof(ButtonCellStyle), typeof(Style), typeof(CustomDataGrid), new PropertyMetadata(null));
+            DependencyProperty.RegisterAttached("ButtonCellStyle", typeof(Style), typeof(CustomDataGrid), new PropertyMetadata(null));
 
         public static readonly DependencyProperty ImageCellStyleProperty =
-            DependencyProperty.RegisterAttached(nameof(ImageCellStyle), typeof(Style), typeof(CustomDataGrid), new PropertyMetadata(null));
+            DependencyProperty.RegisterAttached("ImageCellStyle", typeof(Style), typeof(CustomDataGrid), new PropertyMetadata(null));
 
         public static readonly DependencyProperty StringCellStyleProperty =
-            DependencyProperty.RegisterAttached(nameof(StringCellStyle), typeof(Style), typeof(CustomDataGrid), new PropertyMetadata(null));
+            DependencyProperty.RegisterAttached("StringCellStyle", typeof(Style), typeof(CustomDataGrid), new PropertyMetadata(null));
 
         public static readonly DependencyProperty StringLeftAlignmentCellStyleProperty =
-            DependencyProperty.RegisterAttached(nameof(StringLeftAlignmentCellStyle), typeof(Style), typeof(CustomDataGrid), new PropertyMetadata(null));
+            DependencyProperty.RegisterAttached("StringLeftAlignmentCellStyle", typeof(Style), typeof(CustomDataGrid), new PropertyMetadata(null));
 
         public static readonly DependencyProperty IntegerCellStyleProperty =
-            DependencyProperty.RegisterAttached(nameof(IntegerCellStyle), typeof(Style), typeof(CustomDataGrid), new PropertyMetadata(null));
+            DependencyProperty.RegisterAttached("IntegerCellStyle", typeof(Style), typeof(CustomDataGrid), new PropertyMetadata(null));
 
         public static readonly DependencyProperty DecimalCellStyleProperty =
-            DependencyProperty.RegisterAttached(nameof(DecimalCellStyle), typeof(Style), typeof(CustomDataGrid), new PropertyMetadata(null));
+            DependencyProperty.RegisterAttached("DecimalCellStyle", typeof(Style), typeof(CustomDataGrid), new PropertyMetadata(null));
 
         private int indexCurrentColumn = -1;
 
@@ -626,9 +626,9 @@ namespace Architect.FrameworkExtensions.Objects
             element.SetValue(ColumnInformationProperty, value);
         }
 
-        public static Style GetColumnInformation(DependencyObject element)
+        public static DataGrid GetColumnInformation(DependencyObject element)
         {
-            return (Style)element.GetValue(ColumnInformationProperty);
+            return (DataGrid)element.GetValue(ColumnInformationProperty);
         }
 
         public static void SetEditingStringStyle(DependencyObject element, Style value)
