@@ -637,7 +637,7 @@ namespace Architect
             FdtFrame.Catalog.StopUpdate();
             // The project is saved only while connected. When disconnected, the user is informed
             // and success stays true, so the FDT frame is still shut down without saving.
-            if (ActiveProject != null && ConnectionManager.Instance.IsConnected)
+            if (activeProject != null && ConnectionManager.Instance.IsConnected)
             {
                 success = ActiveProject.ArchitectureLevelsSegment.ShutdownDevicesProcesses();
 

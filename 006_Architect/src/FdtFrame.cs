@@ -186,6 +186,8 @@ namespace Architect
             // Links the active project to the environment of the project that just finished
             // loading.
             ArchitectApplication.Instance.ActiveProject.FdtDtmSegment = ProjectEnvironment;
+            // Subscribed once, even when a load finishes again with the same scan manager.
+            ScanManager.ResultsAvailable -= ScanManager_ResultsAvailable;
             ScanManager.ResultsAvailable += ScanManager_ResultsAvailable;
         }
 
@@ -233,7 +235,8 @@ namespace Architect
 
         private static void NetworkItem_ChannelSelectionRequested(object sender, ChannelSelectionEventArgs e)
         {
-            DtmChannelSelection channelSelection = new DtmChannelSelection();
+            // The dialog lists the channels of the item asking for one.
+            DtmChannelSelection channelSelection = new DtmChannelSelection { DataContext = sender };
 
             if (channelSelection.ShowDialog().GetValueOrDefault())
             {

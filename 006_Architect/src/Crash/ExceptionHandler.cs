@@ -104,7 +104,7 @@ namespace Architect.Crash
 
         private static void CloseAllWindows()
         {
-            static void Close()
+            void Close()
             {
                 foreach (Window window in Application.Current.Windows)
                 {

@@ -9,27 +9,6 @@ namespace Architect.CustomControls
     /// </summary>
     public partial class AssetManagementView : UserControl, ICollapsibleControl
     {
-        [SuppressMessage("Microsoft.Performance", "CA1823:AvoidUnusedPrivateFields")]
-        internal AssetManagementView MainControl;
-
-        [SuppressMessage("Microsoft.Performance", "CA1823:AvoidUnusedPrivateFields")]
-        internal OptionControl OptionControl;
-
-        [SuppressMessage("Microsoft.Performance", "CA1823:AvoidUnusedPrivateFields")]
-        internal ColumnDefinition DtmCatalogColumn;
-
-        [SuppressMessage("Microsoft.Performance", "CA1823:AvoidUnusedPrivateFields")]
-        internal DtmsNetwork DtmsNetwork;
-
-        [SuppressMessage("Microsoft.Performance", "CA1823:AvoidUnusedPrivateFields")]
-        internal DtmTagManagement DtmTagManagement;
-
-        [SuppressMessage("Microsoft.Performance", "CA1823:AvoidUnusedPrivateFields")]
-        internal DtmsConfiguration ConfigurationContainer;
-
-        [SuppressMessage("Microsoft.Performance", "CA1823:AvoidUnusedPrivateFields")]
-        internal DtmCatalogControl DtmCatalogControl;
-
         public AssetManagementView()
         {
             this.InitializeComponent();

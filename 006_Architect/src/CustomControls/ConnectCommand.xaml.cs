@@ -27,7 +27,7 @@ namespace Architect.CustomControls
         /// ConnectedImage is not set.
         /// </summary>
         public static readonly DependencyProperty ConnectedImageProperty =
-            DependencyProperty.Register("ConnectedImage", typeof(ImageSource), typeof(CommandControl), new PropertyMetadata(
+            DependencyProperty.Register("ConnectedImage", typeof(ImageSource), typeof(ConnectCommand), new PropertyMetadata(
                 new System.Windows.Media.Imaging.BitmapImage(
                     new System.Uri("pack://application:,,,/Images/Menu/command_placeholder.png",
                                    System.UriKind.RelativeOrAbsolute)

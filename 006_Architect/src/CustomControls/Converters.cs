@@ -45,4 +45,22 @@ namespace Architect.CustomControls
             return thickness.Left + System.Convert.ToInt32(parameter, CultureInfo.InvariantCulture);
         }
     }
+
+    /// <summary>
+    /// Passes a level list's selected device on to the architecture. A list cleared because a
+    /// device of another level was selected passes nothing, so the selection moves between the
+    /// three lists without being lost.
+    /// </summary>
+    public class KeepSelectedDevice : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return value;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return value ?? Binding.DoNothing;
+        }
+    }
 }

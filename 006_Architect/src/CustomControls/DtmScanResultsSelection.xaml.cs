@@ -3,6 +3,8 @@ using System.Diagnostics.CodeAnalysis;
 using System.Windows;
 using System.Windows.Controls;
 using Architect.Dialogs;
+using FdtCore.Catalog;
+using FdtCore.ScanTopology;
 
 namespace Architect.CustomControls
 {
@@ -50,6 +52,18 @@ namespace Architect.CustomControls
 
             DialogResult = true;
             Close();
+        }
+
+        /// <summary>
+        /// The user's choice of a device for a scan result; the selection a list shows when it
+        /// appears is the result's own and is not a choice.
+        /// </summary>
+        private void Result_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            if (sender is ListBox list && list.IsLoaded && list.DataContext is DeviceResult result)
+            {
+                result.UpdateSelected(list.SelectedItem as CatalogEntry);
+            }
         }
     }
 }

@@ -134,8 +134,9 @@ namespace Architect.CustomControls
                             IODevices.SelectedIndex = -1;
                             break;
                     }
-                    ArchitectApplication.Instance.ActiveProject.ArchitectureLevelsSegment.IsChangingSelectedDevice = false;
                 }
+
+                ArchitectApplication.Instance.ActiveProject.ArchitectureLevelsSegment.IsChangingSelectedDevice = false;
             }
         }
 

@@ -15,12 +15,6 @@ namespace Architect.CustomControls
         ApplicationContext filterContext;
         CollectionViewSource optionsSource;
 
-        [SuppressMessage("Microsoft.Performance", "CA1823:AvoidUnusedPrivateFields")]
-        internal OptionControl MainControl;
-
-        [SuppressMessage("Microsoft.Performance", "CA1823:AvoidUnusedPrivateFields")]
-        internal TreeView SideItems;
-
         public OptionControl()
         {
             this.InitializeComponent();

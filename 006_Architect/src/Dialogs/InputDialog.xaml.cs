@@ -30,7 +30,6 @@ namespace Architect.Dialogs
 		public InputDialog()
 		{
 			this.InitializeComponent();
-			this.DialogResult = false;
 		}
 
 		/// <summary>

@@ -106,7 +106,11 @@ namespace Architect.Dialogs
 			{
 				// With no tab selected nothing is removed, the tab list is hidden and a message is
 				// shown.
-				this.ProtocolsList.Visibility = Visibility.Collapsed;
+				if (this.ProtocolsList != null)
+				{
+					this.ProtocolsList.Visibility = Visibility.Collapsed;
+				}
+
 				_ = CustomMessageBox.Show(Properties.Resources.ProtocolsDialog_ErrorRemove, ArchitectApplication.Instance.ApplicationName);
 				return;
 			}

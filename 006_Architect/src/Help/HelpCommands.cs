@@ -25,8 +25,10 @@ namespace Architect.Help
 
             void ShowErrorMessage()
             {
-                var description = string.Format(CultureInfo.InvariantCulture, Resources.HelpCommands_CheckIfFileIsPresent, helpFilePath);
-                CustomMessageBox.Show(Resources.HelpCommands_NotPossibleOpenFile, Resources.HelpCommands_FailedOpenFile, description, MessageBoxImage.Error, MessageBoxButton.OK);
+                // The texts name the manual's file, and the help folder beside the application.
+                var fileName = Path.GetFileName(helpFilePath);
+                var description = string.Format(CultureInfo.InvariantCulture, Resources.HelpCommands_CheckIfFileIsPresent, fileName, Path.GetFileName(ArchitectApplication.HelpPath));
+                CustomMessageBox.Show(string.Format(CultureInfo.InvariantCulture, Resources.HelpCommands_NotPossibleOpenFile, fileName), string.Format(CultureInfo.InvariantCulture, Resources.HelpCommands_FailedOpenFile, fileName), description, MessageBoxImage.Error, MessageBoxButton.OK);
             }
 
             // Only Win32Exception, such as a missing file, shows the message; other exceptions

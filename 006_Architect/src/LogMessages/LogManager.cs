@@ -82,7 +82,7 @@ namespace Architect.LogMessages
                     int itemsNumber = temporaryContent.Count(), itemsIndex = 1;
                     foreach (string msg in temporaryContent)
                     {
-                        LongOperation.Instance.Update(true, LongOperationWaiter.SaveMessages, "", itemsIndex / itemsNumber);
+                        LongOperation.Instance.Update(true, LongOperationWaiter.SaveMessages, "", itemsIndex * 100 / itemsNumber);
                         file.WriteLine(msg);
                         itemsIndex++;
                     }
