@@ -1,5 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
+using FdtCore.Commands;
 
 namespace Architect.CustomControls
 {
@@ -62,6 +64,16 @@ namespace Architect.CustomControls
         protected override bool IsItemItsOwnContainerOverride(object item)
         {
             return item is TopMenuCategory;
+        }
+
+        /// <summary>
+        /// A page is selected together with its group: the menu selects the page by setting
+        /// IsSelected, which a local two-way binding passes on to the group.
+        /// </summary>
+        protected override void PrepareContainerForItemOverride(DependencyObject element, object item)
+        {
+            base.PrepareContainerForItemOverride(element, item);
+            ((TopMenuCategory)element).SetBinding(ThreeStatesCommand.IsSelectedProperty, new Binding(nameof(CommandsGroup.IsSelected)) { Mode = BindingMode.TwoWay });
         }
     }
 
