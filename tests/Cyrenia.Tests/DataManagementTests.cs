@@ -22,6 +22,7 @@ namespace Cyrenia.Tests
     /// Persistence as 006 and 005 call it: local archives and the PostgreSQL server that .ci/run
     /// starts on loopback, found through the CYRENIA_PG_* variables it sets.
     /// </summary>
+    [Collection("ConnectionContext")]
     public sealed class DataManagementTests : IDisposable
     {
         private static readonly string Host = Setting("CYRENIA_PG_HOST", "127.0.0.1");

@@ -23,8 +23,10 @@ namespace Cyrenia.Tests
     /// 005 FdtCore on the FDT container stand-in. Its projects, topology and device commands need
     /// WPF (every BaseObject property change goes through AsyncProvider.RunInUIThread, which reads
     /// System.Windows.Application, and MessageProvider, LogProvider and the dialogs use WPF types),
-    /// which does not load under Mono; these tests run the paths that touch none.
+    /// which does not load under Mono; these tests run the paths that touch none. They share the
+    /// program's one ConnectionContext with the DataManagement tests, so they do not run beside them.
     /// </summary>
+    [Collection("ConnectionContext")]
     public sealed class FdtCoreTests : IDisposable
     {
         private readonly TempFolder folder = new TempFolder();
