@@ -680,9 +680,10 @@ namespace FdtCore.Project
       TypeInfoProvider typeInfoProvider = TypeInfoProvider.Create(catalogEntry.OriginalData);
 
       // A child matches only if its channel, its address and its full DTM type all match. A child
-      // with no channel or no address never matches.
+      // with no channel or no address never matches. The scan reports channel ids, so the child's
+      // channel id is compared, not its label.
       return this.Children.Where(
-              item => searchedChannel.Equals(item.Channel, StringComparison.CurrentCulture)
+              item => searchedChannel.Equals(item.NodeItem.GetCommChannelID(this.ListItem.DTMID), StringComparison.CurrentCulture)
                       && searchedAddress.Equals(item.Address, StringComparison.CurrentCulture)
                       && ItemTypeMatches(item.ListItem.DTMTypeInfo)).Any();
 
