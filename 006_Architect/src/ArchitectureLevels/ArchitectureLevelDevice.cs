@@ -456,7 +456,7 @@ namespace Architect.ArchitectureLevels
                 SetChanges();
             }
 
-            if (e.PropertyDescriptor.Name == nameof(Network.IPAddress) || e.PropertyDescriptor.Name == nameof(Network.GatewayAddress) || e.PropertyDescriptor.Name == nameof(Network.SubnetworkMask) || e.PropertyDescriptor.Name == nameof(Network.NonActivePlcAIPAddress) || e.PropertyDescriptor.Name == nameof(Network.NonActivePlcBIPAddress) || e.PropertyDescriptor.Name == nameof(Network.ActivePlcBIPAddress) || e.PropertyDescriptor.Name == nameof(Network.IPAddressingMethod))
+            if (e.PropertyDescriptor.Name == nameof(Network.IPAddress) || e.PropertyDescriptor.Name == nameof(Network.GatewayAddress) || e.PropertyDescriptor.Name == nameof(Network.SubnetworkMask) || e.PropertyDescriptor.Name == nameof(HalfClusterNetwork.NonActivePlcAIPAddress) || e.PropertyDescriptor.Name == nameof(HalfClusterNetwork.NonActivePlcBIPAddress) || e.PropertyDescriptor.Name == nameof(HalfClusterNetwork.ActivePlcBIPAddress) || e.PropertyDescriptor.Name == nameof(HalfClusterNetwork.IPAddressingMethod))
             {
                 // Only addressing fields trigger revalidation, and then only for the edited
                 // network, found by e.NewIndex in the sending list.

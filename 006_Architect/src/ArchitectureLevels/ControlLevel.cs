@@ -26,7 +26,7 @@ namespace Architect.ArchitectureLevels
         {
             this.devices.Add(device);
             // Networks are rebuilt on add only for redundant controllers.
-            if (device.RedundancyType != RedundancyTypes.None)
+            if (device.RedundancyType != Enums.RedundancyType.NonRedundant)
             {
                 CommonNetworkBuilder.RefreshNetworks();
             }

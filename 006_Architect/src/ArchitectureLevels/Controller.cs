@@ -119,7 +119,7 @@ namespace Architect.ArchitectureLevels
             {
                 foreach (var module in this.Modules)
                 {
-                    if (module.HardwareCategories.Contains(DeviceCategories.Fieldbus))
+                    if (module.HardwareCategories.Contains(DeviceCategories.DPMasterCategory))
                     {
                         yield return module;
                     }
@@ -138,7 +138,7 @@ namespace Architect.ArchitectureLevels
                 // Redundancy modules on the remote are excluded here, unlike
                 // ProfibusVirtualChannels, which walks all modules of each remote.
                 return from c in (from module in this.Modules
-                                  where module.HardwareCategories.Contains(DeviceCategories.Fieldbus)
+                                  where module.HardwareCategories.Contains(DeviceCategories.DPMasterCategory)
                                   from device in module.GetConnectedDevices()
                                   where device is ModularDevice
                                   select new { remoteModule = module, modularDevice = device as ModularDevice })
@@ -159,7 +159,7 @@ namespace Architect.ArchitectureLevels
                 // Only IOModules of the remote are walked, so this can yield a different set from
                 // ProfibusMappingChannels.
                 return from c in (from module in this.Modules
-                                  where module.HardwareCategories.Contains(DeviceCategories.Fieldbus)
+                                  where module.HardwareCategories.Contains(DeviceCategories.DPMasterCategory)
                                   from device in module.GetConnectedDevices()
                                   where device is ModularDevice
                                   select new { remoteModule = module, modularDevice = device as ModularDevice })
@@ -177,7 +177,7 @@ namespace Architect.ArchitectureLevels
             get
             {
                 return from c in (from module in this.Modules
-                                  where module.HardwareCategories.Contains(DeviceCategories.Fieldbus)
+                                  where module.HardwareCategories.Contains(DeviceCategories.DPMasterCategory)
                                   from device in module.GetConnectedDevices()
                                   where device is ModularDevice
                                   select new { remoteModule = module, modularDevice = device as ModularDevice })
@@ -206,7 +206,7 @@ namespace Architect.ArchitectureLevels
             // non-redundancy modules, because redundancy modules mirror another module and hold no
             // mapping of their own.
             var changedConnections = from c in (from module in this.Modules
-                                                where module.HardwareCategories.Contains(DeviceCategories.Fieldbus) && !module.IsRedundancyModule
+                                                where module.HardwareCategories.Contains(DeviceCategories.DPMasterCategory) && !module.IsRedundancyModule
                                                 from device in module.GetConnectedDevices()
                                                 where device is Remote
                                                 select new { remoteModule = module, remote = device as Remote })
@@ -289,7 +289,7 @@ namespace Architect.ArchitectureLevels
             foreach(var module in Modules)
             {
                 module.ModifiedForIntegration = false;
-                if(module.HardwareCategories.Contains(DeviceCategories.Fieldbus) && !module.IsRedundancyModule)
+                if(module.HardwareCategories.Contains(DeviceCategories.DPMasterCategory) && !module.IsRedundancyModule)
                 {
                     foreach(var dev in module.GetConnectedDevices())
                     {

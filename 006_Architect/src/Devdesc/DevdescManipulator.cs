@@ -1046,7 +1046,7 @@ namespace Architect.Devdesc
         {
             // Both DP slave and DP master interfaces produce a connection; the category decides
             // which protocol type it gets.
-            var profibusDP = hardwareInterfaces.Where(hardwareInterface => hardwareInterface.HardwareCategory == (int)HardwareCategory.ProfibusDP || hardwareInterface.HardwareCategory == (int)HardwareCategory.ProfibusDPMaster);
+            var profibusDP = hardwareInterfaces.Where(hardwareInterface => hardwareInterface.HardwareCategory == (int)HardwareCategory.ProfibusDP || hardwareInterface.HardwareCategory == (int)HardwareCategory.ProfibusDpMaster);
 
             foreach (var profibus in profibusDP)
             {
@@ -1065,7 +1065,7 @@ namespace Architect.Devdesc
                 // A missing parameter yields "0", and a parameter whose default is null passes
                 // null through.
                 var stationAddressDefault = defaultAddress != null ? defaultAddress.DefaultValue : "0";
-                connection.ProtocolType = profibus.HardwareCategory == (int)HardwareCategory.ProfibusDPMaster ? ProfibusType.Master : ProfibusType.Slave;
+                connection.ProtocolType = profibus.HardwareCategory == (int)HardwareCategory.ProfibusDpMaster ? ProfibusType.DPMaster : ProfibusType.DPSlave;
                 connection.SlaveAddress = stationAddressDefault;
 
                 yield return connection;

@@ -5,7 +5,7 @@ using System.Runtime.Serialization;
 namespace Architect.Networks
 {
   [DataContract]
-  [KnownType(typeof(RedundantProfibusConnection))]
+  [KnownType(typeof(RedundantModbusConnection))]
   public class RedundantModbusConnection : ModbusConnection
   {
     public RedundantModbusConnection() { }

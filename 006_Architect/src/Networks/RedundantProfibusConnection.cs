@@ -79,7 +79,7 @@ namespace Architect.Networks
 		/// Method which returns a list of materials that are need for the redundant ProfiBus network.
 		/// </summary>
 		/// <param name="products">Bill of Materiales list.</param>
-		public override void ProcessListMaterials(List<Product> products)
+		public override void ProcessListMaterials(List<BaseObjects.Product> products)
 		{
 			base.ProcessListMaterials(products);
 

@@ -509,7 +509,7 @@ namespace Architect.ArchitectureLevels.DeviceComponents
 
                     // Master ports belong to this module. Slave ports go to the remote parent
                     // device and are dropped for any other parent.
-                    if (profibusInterface.ProtocolType == ProtocolType.Master)
+                    if (profibusInterface.ProtocolType == ProfibusType.DPMaster)
                     {
                         this.AddProfibus(profibusInterface);
                     }
@@ -519,7 +519,7 @@ namespace Architect.ArchitectureLevels.DeviceComponents
                     }
                 }
 
-                foreach (var redundancyInterface in DevdescManipulator.ParseRedundancyInterfaces(moduleLibraryDevice.Interfaces))
+                foreach (HalfClusterConnection redundancyInterface in DevdescManipulator.ParseRedundancyInterfaces(moduleLibraryDevice.Interfaces))
                 {
                     redundancyInterface.ParentDevice = parentDevice;
                     redundancyInterface.ParentModuleId = this.Id;
@@ -1037,9 +1037,9 @@ namespace Architect.ArchitectureLevels.DeviceComponents
         /// </summary>
         private void ResetConnections()
         {
-            foreach (var protocol in this.ProtocolInstances)
+            foreach (var protocol in this.ProtocolInstances.OfType<ProfibusConnection>())
             {
-                foreach (var link in ((ProfibusConnection)protocol).ProfibusLinks)
+                foreach (var link in protocol.ProfibusLinks)
                 {
                     if (link.ConnectionEstablished)
                     {

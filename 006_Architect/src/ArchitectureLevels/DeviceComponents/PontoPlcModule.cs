@@ -112,7 +112,7 @@ namespace Architect.ArchitectureLevels.DeviceComponents
 			// stays empty.
 			if (this.Family == DeviceCategories.PontoFamilyId)
 			{
-				EnumerableField[] bases = DevdescManipulator.ParseProfibusBases(moduleLibraryDevice);
+				var bases = DevdescManipulator.ParseProfibusBases(moduleLibraryDevice);
 				foreach (EnumerableField profibusBase in bases)
 				{
 					// Add throws if a base name is already present, so calling this twice on one

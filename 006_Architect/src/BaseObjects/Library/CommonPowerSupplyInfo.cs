@@ -6,7 +6,7 @@ using System.Collections.Generic;
 namespace Architect.BaseObjects.Library
 {
     /// <summary>
-    /// A power supply catalog entry. Its product model is parsed from the name and is Unknown when
+    /// A power supply catalog entry. Its product model is parsed from the name and is None when
     /// the name matches no ProductModel member.
     /// </summary>
     public class CommonPowerSupplyInfo : LibraryDevice
@@ -21,7 +21,7 @@ namespace Architect.BaseObjects.Library
             Description = description;
             ProductModel = Enum.TryParse<ProductModel>(name, out var deviceType)
                 ? deviceType
-                : ProductModel.Unknown;
+                : ProductModel.None;
             HardwareCategories = hardwareCategories;
             Interfaces = interfaces;
             NumberOfSlots = numberOfSlots;

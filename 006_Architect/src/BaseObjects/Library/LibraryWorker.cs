@@ -539,10 +539,8 @@ namespace Architect.BaseObjects.Library
                     // The first matching CPU with a current-consumption parameter decides the
                     // racks. The loop stops after it, so later CPU files never contribute rack
                     // types.
-                    if (currentConsumptionCustom != null)
+                    if (currentConsumptionCustom.Any())
                     {
-                        // FirstOrDefault can return null when the Custom section is missing, and
-                        // InitializeRackRepository would then fail on ChildNodes.
                         InitializeRackRepository(currentConsumptionCustom.FirstOrDefault());
                         break;
                     }

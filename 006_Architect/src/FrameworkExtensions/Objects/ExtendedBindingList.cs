@@ -5,8 +5,8 @@ using System.ComponentModel;
 namespace Architect.FrameworkExtensions.Objects
 {
     /// <summary>
-    /// Reports item property changes as ItemChanged, carrying the descriptor of the changed
-    /// property.
+    /// Reports item property changes as ItemChanged, carrying the item's index and the descriptor
+    /// of the changed property.
     /// </summary>
     public class ExtendedBindingList<T> : BindingList<T>
     {
@@ -57,7 +57,7 @@ namespace Architect.FrameworkExtensions.Objects
                 // An unknown property name yields a null descriptor, and the change is still
                 // raised.
                 PropertyDescriptor pd = properties.Find(e.PropertyName, false);
-                base.OnListChanged(new ListChangedEventArgs(ListChangedType.ItemChanged, pd));
+                base.OnListChanged(new ListChangedEventArgs(ListChangedType.ItemChanged, IndexOf((T)sender), pd));
             }
         }
     }
