@@ -138,6 +138,14 @@ namespace Architect.Enums
         [EnumDescription("IECMemoryAllocationType_ModbusDiagnostics", typeof(TabularView))]
         SupervisoryModbusServerDiagnostics = 87,
 
+        /// <summary>
+        /// The never redundant input areas of the supervisory server, and at 400 to 403 its
+        /// internal areas; none has a TabularView key, so they show their member names.
+        /// </summary>
+        SupervisoryModbusServerInputContacts = 88,
+
+        SupervisoryModbusServerInputRegisters = 89,
+
 
 
         /// <summary>
@@ -594,5 +602,13 @@ namespace Architect.Enums
         /// </summary>
         [EnumDescription("IECMemoryAllocationType_PRESET", typeof(TabularView), "PRESET")]
         AnalogInputsAlarmsPresetsPRESET = 390,
+
+        SupervisoryModbusServerHoldingRegistersRedundantOMV = 400,
+
+        SupervisoryModbusServerHoldingRegistersRedundantRCO = 401,
+
+        SupervisoryModbusServerCoilsInternalPEPB = 402,
+
+        SupervisoryModbusServerCoilsInternalPEPT = 403,
     }
 }

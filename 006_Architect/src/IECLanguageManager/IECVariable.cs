@@ -65,7 +65,7 @@ namespace Architect.IECLanguageManager
 		{
 			get
 			{
-				if (this.MemoryAllocationType != IECMemoryAllocationType.Unspecified &&
+				if (this.MemoryAllocationType != IECMemoryAllocationType.None &&
 					this.MemoryAllocationType != IECMemoryAllocationType.ProfibusNetworksDigitalAndAnalogInputs &&
 					this.MemoryAllocationType != IECMemoryAllocationType.ProfibusNetworksDigitalAndAnalogOutputs &&
 					this.MemoryAllocationType != IECMemoryAllocationType.AnalogInputsAlarmsPresetsPRESET &&

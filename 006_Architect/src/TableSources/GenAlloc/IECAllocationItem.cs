@@ -277,13 +277,13 @@ namespace Architect.TableSources.GenAlloc
                     }
 
                 // these types of variables can be changed by the user
-                case IECMemoryAllocationType.SupervisoryModbusServerCoils:
+                case IECMemoryAllocationType.SupervisoryModbusServerCoilsNeverRedundant:
                 case IECMemoryAllocationType.SupervisoryModbusServerInputContacts:
                 case IECMemoryAllocationType.SupervisoryModbusServerInputRegisters:
-                case IECMemoryAllocationType.SupervisoryModbusServerHoldingRegisters:
+                case IECMemoryAllocationType.SupervisoryModbusServerHoldingRegistersNeverRedundant:
 
                 case IECMemoryAllocationType.SupervisoryModbusServerCoilsRedundant:
-                case IECMemoryAllocationType.SupervisoryModbusServerInputContactsRedundant:
+                case IECMemoryAllocationType.SupervisoryModbusServerInputStatusRedundant:
                 case IECMemoryAllocationType.SupervisoryModbusServerInputRegistersRedundant:
                 case IECMemoryAllocationType.SupervisoryModbusServerHoldingRegistersRedundant:
                 case IECMemoryAllocationType.SupervisoryModbusServerHoldingRegistersRedundantOMV:
