@@ -30,7 +30,22 @@ namespace Architect.MemoryAllocation
         [DataMember(Name = "MinimumAddress")]
         private int? minimumAddress;
 
+        private List<ModbusMappingsAllocation> mappingsAllocations;
+
         public ModbusMappings Parent { get; set; }
+
+        /// <summary>
+        /// The mappings inside this one, in their order. Not serialized: SetReferences of the
+        /// allocations fills it again.
+        /// </summary>
+        public List<ModbusMappingsAllocation> MappingsAllocations
+        {
+            get
+            {
+                if (mappingsAllocations == null) mappingsAllocations = new List<ModbusMappingsAllocation>();
+                return mappingsAllocations;
+            }
+        }
 
         /// <summary>
         /// The allocation mapped, set when the mapping is given to it.
