@@ -42,13 +42,14 @@ namespace Architect.IECLanguageManager
 			this.ExpandedTagBuilder = expandedTagBuilder;
 		}
 
-		public IECVariable(string name, IECDataType dataType, int? arrayStartIndex, int? arrayEndIndex, string comment)
+		public IECVariable(string name, IECDataType dataType, int? arrayBegin = null, int? arrayEnd = null, string comment = null)
 		{
 			this.TagBuilder = new TagBuilder { Root = name };
 			this.IECDataType = dataType;
-			this.ArrayStartIndex = arrayStartIndex;
-			this.ArrayEndIndex = arrayEndIndex;
-			this.Comment = comment;
+			this.ArrayStartIndex = arrayBegin;
+			this.ArrayEndIndex = arrayEnd;
+			// The callers hand in plain resource texts, so they get their delimiters here.
+			this.Comment = string.IsNullOrEmpty(comment) ? comment : string.Format(CultureInfo.InvariantCulture, " (* {0} *)", comment);
 		}
 		#endregion Constructors
 

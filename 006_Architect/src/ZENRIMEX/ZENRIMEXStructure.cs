@@ -46,6 +46,23 @@ namespace Architect.ZENRIMEX
         }
 
         /// <summary>
+        /// Gets the variable of the allocation type, or null when the structure has none, as the
+        /// overrides' variables while the overrides are off.
+        /// </summary>
+        public IECVariable GetVariable(IECMemoryAllocationType allocationType)
+        {
+            return Variables.TryGetValue(allocationType, out var variable) ? variable : null;
+        }
+
+        /// <summary>
+        /// Gets the value of the parameter, or null when it is not set or the structure has none.
+        /// </summary>
+        public int? GetParameter(ParameterType parameterType)
+        {
+            return Parameters.TryGetValue(parameterType, out var value) ? value : null;
+        }
+
+        /// <summary>
         /// Maps each required allocation type to its IEC start address, ready to pass to
         /// AllocateVariables.
         /// </summary>

@@ -472,7 +472,7 @@ namespace Architect.ArchitectureLevels.DeviceComponents
                 // This rebuilds the name that GenerateNetsIntegration split in two. For example,
                 // DeviceName "CPU" and InterfaceName "NET1" become "CPU_NET1", compared ordinally
                 // with network.Name.
-                string networkName = string.Join("_", deviceName, interfaceName);
+                string networkName = string.IsNullOrEmpty(deviceName) ? interfaceName : string.Join("_", deviceName, interfaceName);
                 foreach (Network network in controller.Nets)
                 {
                     if (networkName.Equals(network.Name, StringComparison.Ordinal))
@@ -807,7 +807,8 @@ namespace Architect.ArchitectureLevels.DeviceComponents
                 {
                     IntegrationGuid = this.IsCreating ? Guid.Empty : network.IntegrationGuid,
                     Modified = network.ModifiedForIntegration,
-                    DeviceName = network.Name.Substring(0, network.Name.LastIndexOf('_')),
+                    // A name without '_' is the interface name alone.
+                    DeviceName = network.Name.Substring(0, Math.Max(0, network.Name.LastIndexOf('_'))),
                     InterfaceName = network.Name.Split('_').Last(),
                     ConnectorModuleType = network.HardwareCategories.FirstOrDefault(),
                     ObtainIpAddressAutomatically = network.Dhcp,

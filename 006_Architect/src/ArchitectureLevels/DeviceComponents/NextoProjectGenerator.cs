@@ -180,8 +180,8 @@ namespace Architect.ArchitectureLevels.DeviceComponents
                 return;
             }
 
-            // The device stays locked until the tool process exits; StartProcess unlocks it on the
-            // UI thread.
+            // The device stays locked until the tool process exits, or until no process can be
+            // started; StartProcess unlocks it on the UI thread.
             Device.IsLocked = true;
             Device.IsUpdateRunning = true;
 
@@ -229,9 +229,17 @@ namespace Architect.ArchitectureLevels.DeviceComponents
             try
             {
                 var env = ArchitectApplication.Instance.ActiveProject.ArchitectureLevelsSegment;
+                var startInfo = projectMethod.Invoke(Device);
+                // Without start information (the tool is missing or the files failed) nothing runs.
+                if (startInfo == null)
+                {
+                    UnlockDevice();
+                    return;
+                }
+
                 // While the tool runs, the process is registered with the segment and removed from
                 // it again once it exits.
-                using (var process = System.Diagnostics.Process.Start(projectMethod.Invoke(Device)))
+                using (var process = System.Diagnostics.Process.Start(startInfo))
                 {
                     // The path is taken before the tool runs, so that a path change during the run
                     // can be detected.
@@ -241,11 +249,7 @@ namespace Architect.ArchitectureLevels.DeviceComponents
                     process.WaitForExit();
                     env.RemoveDeviceProcess(process);
 
-                    AsyncProvider.RunInUIThread(() =>
-                    {
-                        Device.IsLocked = false;
-                        Device.IsUpdateRunning = false;
-                    });
+                    UnlockDevice();
 
                     // Files are moved before validation so that validation looks in the current
                     // project path.
@@ -268,6 +272,15 @@ namespace Architect.ArchitectureLevels.DeviceComponents
 
                 LogManager.Instance.AddLog(e, "UpdateProject");
             }
+        }
+
+        private void UnlockDevice()
+        {
+            AsyncProvider.RunInUIThread(() =>
+            {
+                Device.IsLocked = false;
+                Device.IsUpdateRunning = false;
+            });
         }
 
         private void CheckAndMoveRequiredFiles(string oldPath)
@@ -318,7 +331,7 @@ namespace Architect.ArchitectureLevels.DeviceComponents
                 }
 
                 var statusText = Device.Project.IsCreating ? Resources.CreateOrUpdateProject_Created : Resources.CreateOrUpdateProject_Updated;
-                var message = string.Format(Resources.CreateOrUpdateProject_NotExecutedCorrectly, Device.Name, statusText);
+                var message = string.Format(Resources.CreateOrUpdateProject_NotExecutedCorrectly, string.Format(statusText, Device.Name));
                 // Falls back to a generic detail when the exit code maps to no known error.
                 var detailMessage = Device.Project.GetErrorDetails(processExitCode) ?? Resources.CreateOrUpdateProject_DetailGenericError;
                 CustomMessageBox.Show($"{message}{Environment.NewLine}{detailMessage}", ArchitectApplication.Instance.ApplicationName, System.Windows.MessageBoxImage.Error);

@@ -191,7 +191,7 @@ namespace Architect.TableSources.AnalogInputs
         [Display(Name = "Shared_TCBYOTimeLimit", ResourceType = typeof(TabularView))]
         public int? OperationalBypassMaximumTime
         {
-            get => IOChannel.ZENRIMEXStructure.Parameters[ParameterType.OperationalBypassMaximumTime];
+            get => IOChannel.ZENRIMEXStructure.GetParameter(ParameterType.OperationalBypassMaximumTime);
             set
             {
                 // Stored as entered, with no range check. Null clears it.
@@ -310,10 +310,10 @@ namespace Architect.TableSources.AnalogInputs
         public string RECModbus => IOChannel.ZENRIMEXStructure.Variables[IECMemoryAllocationType.AnalogInputsChannelAlarmsREC].ModbusAddress.ToString();
         [Display(Name = "Shared_ZENRIMEXTypeVariable", ResourceType = typeof(TabularView))]
         [DataGridColumn(DisplayNameParameter = "AnalogInputs_OMV")]
-        public string OMVVariable => IOChannel.ZENRIMEXStructure.Variables[IECMemoryAllocationType.AnalogInputsOMV].FormattedAddress;
+        public string OMVVariable => IOChannel.ZENRIMEXStructure.GetVariable(IECMemoryAllocationType.AnalogInputsOMV)?.FormattedAddress;
         [Display(Name = "Shared_ZENRIMEXTypeCoil", ResourceType = typeof(TabularView))]
         [DataGridColumn(DisplayNameParameter = "AnalogInputs_OMV")]
-        public string OMVModbus => IOChannel.ZENRIMEXStructure.Variables[IECMemoryAllocationType.AnalogInputsOMV].ModbusAddress.ToString();
+        public string OMVModbus => IOChannel.ZENRIMEXStructure.GetVariable(IECMemoryAllocationType.AnalogInputsOMV)?.ModbusAddress.ToString();
 
         /// <summary>
         /// Both FormattedTag and AlarmsFormattedTag derive from the channel tag. Raising change

@@ -93,7 +93,7 @@ namespace Architect.TableSources.DigitalInputs
         [Display(Name = "DigitalInputs_FallingEdgeFilterTime", ResourceType = typeof(TabularView))]
         public int? FallingEdgeFilterTime { get { return IOChannel.ZENRIMEXStructure.Parameters[ParameterType.FallingEdgeFilterTime]; } set { IOChannel.ZENRIMEXStructure.Parameters[ParameterType.FallingEdgeFilterTime] = value; SlaveConnection.ParentDevice.SetChanges(); } }
         [Display(Name = "Shared_TCBYOTimeLimit", ResourceType = typeof(TabularView))]
-        public int? OperationalBypassMaximumTime { get { return IOChannel.ZENRIMEXStructure.Parameters[ParameterType.OperationalBypassMaximumTime]; } set { IOChannel.ZENRIMEXStructure.Parameters[ParameterType.OperationalBypassMaximumTime] = value; SlaveConnection.ParentDevice.SetChanges(); } }
+        public int? OperationalBypassMaximumTime { get { return IOChannel.ZENRIMEXStructure.GetParameter(ParameterType.OperationalBypassMaximumTime); } set { IOChannel.ZENRIMEXStructure.Parameters[ParameterType.OperationalBypassMaximumTime] = value; SlaveConnection.ParentDevice.SetChanges(); } }
         [Display(Name = "Shared_Panel", ResourceType = typeof(TabularView))]
         public string Panel { 
             get { return IOChannel.ElectricProjectPanel; }
@@ -203,34 +203,34 @@ namespace Architect.TableSources.DigitalInputs
         public string RECModbus { get { return IOChannel.ZENRIMEXStructure.Variables[IECMemoryAllocationType.DigitalInputsREC].ModbusAddress.ToString(); } }
         [Display(Name = "Shared_ZENRIMEXTypeVariable", ResourceType = typeof(TabularView))]
         [DataGridColumn(DisplayNameParameter = "IECMemoryAllocationType_BYM")]
-        public string BYMVariable { get { return IOChannel.ZENRIMEXStructure.Variables[IECMemoryAllocationType.DigitalInputsBYM].FormattedAddress; } }
+        public string BYMVariable { get { return IOChannel.ZENRIMEXStructure.GetVariable(IECMemoryAllocationType.DigitalInputsBYM)?.FormattedAddress; } }
         [Display(Name = "Shared_ZENRIMEXTypeCoil", ResourceType = typeof(TabularView))]
         [DataGridColumn(DisplayNameParameter = "IECMemoryAllocationType_BYM")]
-        public string BYMModbus { get { return IOChannel.ZENRIMEXStructure.Variables[IECMemoryAllocationType.DigitalInputsBYM].ModbusAddress.ToString(); } }
+        public string BYMModbus { get { return IOChannel.ZENRIMEXStructure.GetVariable(IECMemoryAllocationType.DigitalInputsBYM)?.ModbusAddress.ToString(); } }
         [Display(Name = "Shared_ZENRIMEXTypeVariable", ResourceType = typeof(TabularView))]
         [DataGridColumn(DisplayNameParameter = "IECMemoryAllocationType_BYO")]
-        public string BYOVariable { get { return IOChannel.ZENRIMEXStructure.Variables[IECMemoryAllocationType.DigitalInputsBYO].FormattedAddress; } }
+        public string BYOVariable { get { return IOChannel.ZENRIMEXStructure.GetVariable(IECMemoryAllocationType.DigitalInputsBYO)?.FormattedAddress; } }
         [Display(Name = "Shared_ZENRIMEXTypeCoil", ResourceType = typeof(TabularView))]
         [DataGridColumn(DisplayNameParameter = "IECMemoryAllocationType_BYO")]
-        public string BYOModbus { get { return IOChannel.ZENRIMEXStructure.Variables[IECMemoryAllocationType.DigitalInputsBYO].ModbusAddress.ToString(); } }
+        public string BYOModbus { get { return IOChannel.ZENRIMEXStructure.GetVariable(IECMemoryAllocationType.DigitalInputsBYO)?.ModbusAddress.ToString(); } }
         [Display(Name = "Shared_ZENRIMEXTypeVariable", ResourceType = typeof(TabularView))]
         [DataGridColumn(DisplayNameParameter = "IECMemoryAllocationType_AB2")]
-        public string AB2Variable { get { return IOChannel.ZENRIMEXStructure.Variables[IECMemoryAllocationType.DigitalInputsAB2].FormattedAddress; } }
+        public string AB2Variable { get { return IOChannel.ZENRIMEXStructure.GetVariable(IECMemoryAllocationType.DigitalInputsAB2)?.FormattedAddress; } }
         [Display(Name = "Shared_ZENRIMEXTypeInputStatus", ResourceType = typeof(TabularView))]
         [DataGridColumn(DisplayNameParameter = "IECMemoryAllocationType_AB2")]
-        public string AB2Modbus { get { return IOChannel.ZENRIMEXStructure.Variables[IECMemoryAllocationType.DigitalInputsAB2].ModbusAddress.ToString(); } }
+        public string AB2Modbus { get { return IOChannel.ZENRIMEXStructure.GetVariable(IECMemoryAllocationType.DigitalInputsAB2)?.ModbusAddress.ToString(); } }
         [Display(Name = "Shared_ZENRIMEXTypeVariable", ResourceType = typeof(TabularView))]
         [DataGridColumn(DisplayNameParameter = "IECMemoryAllocationType_RB2")]
-        public string RB2Variable { get { return IOChannel.ZENRIMEXStructure.Variables[IECMemoryAllocationType.DigitalInputsRB2].FormattedAddress; } }
+        public string RB2Variable { get { return IOChannel.ZENRIMEXStructure.GetVariable(IECMemoryAllocationType.DigitalInputsRB2)?.FormattedAddress; } }
         [Display(Name = "Shared_ZENRIMEXTypeCoil", ResourceType = typeof(TabularView))]
         [DataGridColumn(DisplayNameParameter = "IECMemoryAllocationType_RB2")]
-        public string RB2Modbus { get { return IOChannel.ZENRIMEXStructure.Variables[IECMemoryAllocationType.DigitalInputsRB2].ModbusAddress.ToString(); } }
+        public string RB2Modbus { get { return IOChannel.ZENRIMEXStructure.GetVariable(IECMemoryAllocationType.DigitalInputsRB2)?.ModbusAddress.ToString(); } }
         [Display(Name = "Shared_ZENRIMEXTypeVariable", ResourceType = typeof(TabularView))]
         [DataGridColumn(DisplayNameParameter = "IECMemoryAllocationType_TBO")]
-        public string TBOVariable { get { return IOChannel.ZENRIMEXStructure.Variables[IECMemoryAllocationType.DigitalInputsTBO].FormattedAddress; } }
+        public string TBOVariable { get { return IOChannel.ZENRIMEXStructure.GetVariable(IECMemoryAllocationType.DigitalInputsTBO)?.FormattedAddress; } }
         [Display(Name = "Shared_ZENRIMEXTypeInputRegister", ResourceType = typeof(TabularView))]
         [DataGridColumn(DisplayNameParameter = "IECMemoryAllocationType_TBO")]
-        public string TBOModbus { get { return IOChannel.ZENRIMEXStructure.Variables[IECMemoryAllocationType.DigitalInputsTBO].ModbusAddress.ToString(); } }
+        public string TBOModbus { get { return IOChannel.ZENRIMEXStructure.GetVariable(IECMemoryAllocationType.DigitalInputsTBO)?.ModbusAddress.ToString(); } }
 
         /// <summary>
         /// Parameterless constructor; all references are assigned afterwards through the property
