@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Architect.ArchitectureLevels.DeviceComponents;
 using Licensing;
 using Licensing.ALM;
 using Licensing.WLM;
@@ -8,6 +9,9 @@ namespace Cyrenia.Tests
 {
     public class LicensingTests
     {
+        /// <summary>The Pro feature of the program: creating or updating a controller's project.</summary>
+        private static readonly int ProFeature = new NextoProjectGenerator().FeatureId;
+
         [Fact]
         public void WithoutDongleTheLicenceIsLiteAndAProFeatureIsRefusedWithItsMessage()
         {
@@ -16,10 +20,10 @@ namespace Cyrenia.Tests
 
             Assert.True(service.IsDefaultLicense());
             Assert.Equal("Lite", service.GetLicense().LicenseShortName);
-            Assert.False(service.IsFeatureEnabled(ProFeature.Id));
-            Assert.Equal("Cyrenia Professional", service.FeatureAvailableIn(ProFeature.Id));
-            Assert.Equal("This feature is only available in Cyrenia Professional ", LicensingContext.FormatMessage(ProFeature.Id));
-            Assert.Equal("This feature is required and available in Cyrenia Professional ", LicensingContext.FormatFeatureLicenseType(ProFeature.Id));
+            Assert.False(service.IsFeatureEnabled(ProFeature));
+            Assert.Equal("Cyrenia Professional", service.FeatureAvailableIn(ProFeature));
+            Assert.Equal("This feature is only available in Cyrenia Professional ", LicensingContext.FormatMessage(ProFeature));
+            Assert.Equal("This feature is required and available in Cyrenia Professional ", LicensingContext.FormatFeatureLicenseType(ProFeature));
         }
 
         [Fact]
@@ -39,20 +43,6 @@ namespace Cyrenia.Tests
         private static void InitializeAsTheProgramDoes()
         {
             LicensingContext.Initialize(new WlmService(), applicationName: "Cyrenia", companyName: "Veltebex Automation", companyShortName: "Veltebex");
-        }
-
-        /// <summary>The Pro feature the scan finds in this assembly (its name starts with Cyrenia).</summary>
-        public class ProFeature : ILicensedFeature
-        {
-            public const int Id = 240;
-
-            public bool IsAvailable => false;
-
-            public int FeatureId => Id;
-
-            public string Message => string.Empty;
-
-            public bool Validate() => false;
         }
     }
 }
