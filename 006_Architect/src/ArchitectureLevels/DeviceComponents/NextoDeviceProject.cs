@@ -382,9 +382,9 @@ namespace Architect.ArchitectureLevels.DeviceComponents
 
             NextoDeviceProjectErrorCode exitCode = (NextoDeviceProjectErrorCode)processExitCode;
 
-            // Descriptions may use {0} for the tool name and {1} for the half-cluster redundancy
-            // text.
-            return string.Format(CultureInfo.CurrentCulture, exitCode.Description(), "MasterTool IEC XE", Resources.Shared_HalfClusterRedundancy);
+            // Descriptions may use {0} for the tool name, {1} for the half-cluster redundancy text
+            // and {2} for the profile, the three a project's license is checked on.
+            return string.Format(CultureInfo.CurrentCulture, exitCode.Description(), "MasterTool IEC XE", Resources.Shared_HalfClusterRedundancy, Resources.Properties_Profile);
         }
 
         /// <summary>

@@ -5,8 +5,9 @@ namespace Architect.ArchitectureLevels.DeviceComponents
 
     /// <summary>
     /// Defines the exit codes with which the PLC programming tool's project scripts report a
-    /// failed creation or update. Each description may use {0} for the tool name and {1} for the
-    /// half-cluster redundancy text (see <see cref="NextoDeviceProject.GetErrorDetails"/>).
+    /// failed creation or update. Each description may use {0} for the tool name, {1} for the
+    /// half-cluster redundancy text and {2} for the profile (see
+    /// <see cref="NextoDeviceProject.GetErrorDetails"/>).
     /// </summary>
     public enum NextoDeviceProjectErrorCode : int
     {
@@ -17,7 +18,7 @@ namespace Architect.ArchitectureLevels.DeviceComponents
         GenericError = 1,
 
         /// <summary>
-        /// The project's devices do not fit the license of the project.
+        /// The tool, the half-cluster redundancy or the profile does not fit the license of the project.
         /// </summary>
         [EnumDescription("CreateOrUpdateProject_DetailInvalidCpuForLicense", typeof(Resources))]
         InvalidCpuForLicense = 2,
