@@ -29,7 +29,7 @@ namespace Architect.ArchitectureLevels
             // set Separedely name before Project
             this.Name = uniqueDeviceName;
 
-            this.Id = device.Id;
+            this.Id = Guid.NewGuid();
             this.DeviceIdentificationId = device.DeviceIdentificationId;
             this.Description = device.Description;
             this.LibraryCategory = device.LibraryCategory;

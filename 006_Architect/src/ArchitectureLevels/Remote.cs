@@ -21,7 +21,7 @@ namespace Architect.ArchitectureLevels
         public Remote(LibraryDevice device, string uniqueDeviceName)
         {
             Name = uniqueDeviceName;
-            Id = device.Id;
+            Id = System.Guid.NewGuid();
             DeviceIdentificationId = device.DeviceIdentificationId;
             Description = device.Description;
             LibraryCategory = device.LibraryCategory;

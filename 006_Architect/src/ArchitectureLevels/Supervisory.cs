@@ -16,7 +16,7 @@ namespace Architect.ArchitectureLevels
         public Supervisory(LibraryDevice device, string uniqueDeviceName)
         {
             Name = uniqueDeviceName;
-            Id = device.Id;
+            Id = System.Guid.NewGuid();
             DeviceIdentificationId = device.DeviceIdentificationId;
             Description = device.Description;
             DefaultName = device.Name;

@@ -165,7 +165,11 @@ namespace Architect.Networks {
 
                     ArchitectApplication.Instance.ActiveProject.HasChanges = true;
 
-                    this.SetChangesToController();
+                    // A connection read from a project file is not joined to its device yet, and
+                    // only a user edit marks the controllers changed.
+                    if (!ArchitectApplication.Instance.IsLoadingProject) {
+                        this.SetChangesToController();
+                    }
 
                     this.SetRedundancySlaveAddress(value);                   
                 }

@@ -309,8 +309,8 @@ namespace Architect.ArchitectureLevels.DeviceComponents
 					this.ActivePlcBIPAddress.Name = string.Format(CultureInfo.CurrentCulture, Properties.Resources.Shared_IPPlc, Properties.Resources.Shared_PlcB);
 					break;
 				case "EXCHANGE":
-					this.IPAddress.Name = string.Format(CultureInfo.CurrentCulture, Properties.Resources.Shared_IPPlusIdentifier, Properties.Resources.Shared_Active);
-					this.NonActivePlcAIPAddress.Name = string.Format(CultureInfo.CurrentCulture, Properties.Resources.Shared_IPPlusIdentifier, Properties.Resources.Shared_NonActive);
+					this.IPAddress.Name = string.Format(CultureInfo.CurrentCulture, Properties.Resources.Shared_IPPlusIdentifier, this.Name, Properties.Resources.Shared_Active);
+					this.NonActivePlcAIPAddress.Name = string.Format(CultureInfo.CurrentCulture, Properties.Resources.Shared_IPPlusIdentifier, this.Name, Properties.Resources.Shared_NonActive);
 					break;
 				case "MULTIPLE":
 					this.IPAddress.Name = string.Format(CultureInfo.CurrentCulture, Properties.Resources.Shared_IPPlcPlusIdentifier, Properties.Resources.Shared_PlcA, Properties.Resources.Shared_Active);
@@ -319,7 +319,7 @@ namespace Architect.ArchitectureLevels.DeviceComponents
 					this.NonActivePlcBIPAddress.Name = string.Format(CultureInfo.CurrentCulture, Properties.Resources.Shared_IPPlcPlusIdentifier, Properties.Resources.Shared_PlcB, Properties.Resources.Shared_NonActive);
 					break;
 				default:
-					this.IPAddress.Name = string.Format(CultureInfo.CurrentCulture, Properties.Resources.Shared_IPPlusIdentifier, Properties.Resources.Shared_Active);
+					this.IPAddress.Name = string.Format(CultureInfo.CurrentCulture, Properties.Resources.Shared_IPPlusIdentifier, this.Name, Properties.Resources.Shared_Active);
 					this.NonActivePlcAIPAddress.Name = string.Format(CultureInfo.CurrentCulture, Properties.Resources.Shared_IPPlc, Properties.Resources.Shared_PlcA);
 					this.NonActivePlcBIPAddress.Name = string.Format(CultureInfo.CurrentCulture, Properties.Resources.Shared_IPPlc, Properties.Resources.Shared_PlcB);
 					break;
