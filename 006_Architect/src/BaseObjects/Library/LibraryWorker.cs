@@ -397,9 +397,9 @@ namespace Architect.BaseObjects.Library
                 if (devices.Any())
                 {
                     LibraryDevicesGroup group = new LibraryDevicesGroup(groupName, devices.OrderBy(q => q.Name).ToList());
-                    // The dictionary key is the group's Category, which must be unique. Passing
-                    // two lists with the same category name would throw on Add.
-                    AllDevicesOrdered.Add(group.Category, group);
+                    // Several groups share a category name (each family's controllers, modules and
+                    // remotes), so the key is the group's place in the order.
+                    AllDevicesOrdered.Add(AllDevicesOrdered.Count.ToString(CultureInfo.InvariantCulture), group);
                 }
             }
 
@@ -431,9 +431,9 @@ namespace Architect.BaseObjects.Library
             // "none enabled" as "show all", so the initial view is unfiltered.
             List<Filter> filters = new List<Filter>();
 
-            foreach (LibraryDevicesGroup group in AllDevicesOrdered.Values)
+            foreach (KeyValuePair<string, LibraryDevicesGroup> group in AllDevicesOrdered)
             {
-                filters.Add(new Filter(group.Category, false));
+                filters.Add(new Filter(group.Key, group.Value.Category, false));
             }
 
             ArchitectApplication.Instance.SetLibraryFilters(filters);
@@ -456,9 +456,8 @@ namespace Architect.BaseObjects.Library
                     if (category.Enabled)
                     {
                         // The indexer throws KeyNotFoundException if an enabled filter names a
-                        // category that has no group. Filters therefore must come from LoadFilters
-                        // or match its names exactly. A duplicate enabled name would throw on Add.
-                        currentGroups.Add(category.Name, groups[category.Name]);
+                        // group that does not exist. Filters therefore must come from LoadFilters.
+                        currentGroups.Add(category.Identifier, groups[category.Identifier]);
                     }
                 }
             }
