@@ -7,6 +7,7 @@ using System.Windows.Media;
 using Architect.ArchitectureLevels;
 using Architect.ArchitectureLevels.DeviceComponents;
 using Architect.Enums;
+using Architect.TableSources.Protocols;
 
 namespace Architect.Networks
 {
@@ -77,6 +78,16 @@ namespace Architect.Networks
                     .Where(link => link.ClientId == ConnectionId || link.ServerId == ConnectionId).ToList();
             }
         }
+
+        /// <summary>
+        /// The protocols dialog's rows of a client: the servers it can connect to.
+        /// </summary>
+        public IList<ModbusServerItem> ModbusServers => ModbusLinks.Where(link => link.ClientId == ConnectionId).Select(link => new ModbusServerItem(link)).ToList();
+
+        /// <summary>
+        /// The protocols dialog's rows of a server: the clients that can connect to it.
+        /// </summary>
+        public IList<ModbusClientItem> ModbusClients => ModbusLinks.Where(link => link.ServerId == ConnectionId).Select(link => new ModbusClientItem(link)).ToList();
 
         public override Brush LinkingPointBrush => NetworkDrawing.NetworkBrushes[NetworkType.LogicalModbus];
 
