@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
 using Architect.Enums;
 using Architect.MemoryAllocation;
 using Architect.TableSources.GenAlloc;
@@ -28,6 +27,7 @@ namespace Cyrenia.Tests
             var persistent = new PersistencyItem(memory);
             var changed = new List<string>();
             row.PropertyChanged += (sender, e) => changed.Add(e.PropertyName);
+            available.PropertyChanged += (sender, e) => changed.Add("available " + e.PropertyName);
             Assert.Equal("%QB00000 ... %QB04095", row.IECAddreesRange);
             int freeBytes = available.Size.Value;
             string persistentRange = persistent.IECAddreesRange;
@@ -39,6 +39,7 @@ namespace Cyrenia.Tests
             // What follows moves down, and the free room at the end of the area grows.
             Assert.NotEqual(persistentRange, persistent.IECAddreesRange);
             Assert.Equal(freeBytes + 4096 - 300, available.Size);
+            Assert.Contains("available Size", changed);
 
             // %Q holds 32768 bytes.
             row.Size = IECMemory.OutputsSize + 1;
