@@ -10,8 +10,7 @@ namespace CodeMeter
         [Flags]
         public enum Option : uint
         {
-            None = 0,
-            NoUserLimit = 0x100
+            NoUserLimit = 1
         }
     }
 

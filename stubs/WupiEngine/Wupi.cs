@@ -5,8 +5,8 @@ namespace WupiEngine
 {
     public static class Wupi
     {
-        /// <summary>The vendor's error code for "no licence found".</summary>
-        private const int LicenseNotFound = 200;
+        /// <summary>This stand-in's error code for "no licence found".</summary>
+        private const int LicenseNotFound = 1;
 
         public static bool CheckLicense(uint productCode)
         {
