@@ -39,7 +39,6 @@ namespace SydaRio.FdtContainer.DbAdapter.FileOperation
         /// </summary>
         public void CreateNew()
         {
-            Dispose();
             _dataManager = new DataManager(_databaseFile, DataAccessModeEnum.AccessModeWrite);
             _dataManager.CreateNewProjectFile();
             if (!_dataManager.OpenConnection())
@@ -50,7 +49,6 @@ namespace SydaRio.FdtContainer.DbAdapter.FileOperation
 
         public bool OpenFile(DataAccessModeEnum dataAccessMode)
         {
-            Dispose();
             _dataManager = new DataManager(_databaseFile, dataAccessMode);
             return _dataManager.OpenConnection();
         }
