@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
+using System.Globalization;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using Architect.Dialogs;
@@ -46,7 +48,8 @@ namespace Architect.CustomControls
         private void ActionButtonClick(object sender, RoutedEventArgs e)
         {
             // Any answer other than OK keeps the window open with no result set.
-            if (CustomMessageBox.Show(Properties.FdtFrame.DtmScanResultsSelection_ApplyAllSelectionsConfirmToContinue,
+            int notSelected = ChannelsList.Items.OfType<DeviceResult>().Count(result => result.SelectedItem == null);
+            if (CustomMessageBox.Show(string.Format(CultureInfo.CurrentCulture, Properties.FdtFrame.DtmScanResultsSelection_ApplyAllSelectionsConfirmToContinue, notSelected),
                     Properties.FdtFrame.DtmScanResultsSelection_ApplyResults, string.Empty, Properties.Resources.DialogButton_Yes, Visibility.Visible,
                     Properties.Resources.DialogButton_No, MessageBoxImage.Exclamation) != MessageBoxResult.OK) return;
 

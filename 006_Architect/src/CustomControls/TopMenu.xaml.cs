@@ -9,6 +9,7 @@ using FdtCore.Commands;
 using FdtCore.Project;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -219,7 +220,7 @@ namespace Architect.CustomControls
 
             if (isLoading)
             {
-                CustomMessageBox.Show(Architect.Properties.FdtFrame.DtmCatalog_CannotInvertState, ArchitectApplication.Instance.ApplicationName, MessageBoxImage.Asterisk);
+                CustomMessageBox.Show(string.Format(CultureInfo.CurrentCulture, Architect.Properties.FdtFrame.DtmCatalog_CannotInvertState, Architect.Properties.FdtFrame.DtmCatalog_Name, LongOperation.Instance.OperationRunning), ArchitectApplication.Instance.ApplicationName, MessageBoxImage.Asterisk);
                 return;
             }
 
@@ -237,7 +238,7 @@ namespace Architect.CustomControls
 
             if (isLoading && !FdtFrame.Catalog.IsUpdateRunning)
             {
-                CustomMessageBox.Show(Architect.Properties.FdtFrame.DtmCatalog_CannotRunUpdate, ArchitectApplication.Instance.ApplicationName, MessageBoxImage.Asterisk);
+                CustomMessageBox.Show(string.Format(CultureInfo.CurrentCulture, Architect.Properties.FdtFrame.DtmCatalog_CannotRunUpdate, LongOperation.Instance.OperationRunning), ArchitectApplication.Instance.ApplicationName, MessageBoxImage.Asterisk);
                 return;
             }
 
