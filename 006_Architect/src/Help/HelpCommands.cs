@@ -21,7 +21,9 @@ namespace Architect.Help
 
         public static void ShowOfflineHelp()
         {
-            var helpFilePath = Path.Combine(ArchitectApplication.HelpPath, Resources.HelpCommands_ManualName);
+            // The manual's name is a format string that, like the online address, receives the
+            // application name.
+            var helpFilePath = Path.Combine(ArchitectApplication.HelpPath, string.Format(CultureInfo.InvariantCulture, Resources.HelpCommands_ManualName, ArchitectApplication.Instance.ApplicationIdentification.Name));
 
             void ShowErrorMessage()
             {
