@@ -207,7 +207,7 @@ namespace FdtCore.ImportExport
 
     private void ImportNode(NetworkItem selectedItem, TypeInfoProvider typeInfo, ITopology topology, TopologyImportExport importData)
     {
-      if (!ImportValidator.ValidatePositionNode(this, typeInfo))
+      if (!ImportValidator.ValidatePositionNode(this, selectedItem.ListItem.DTMTypeInfo))
       {
         LongOperationProvider.Update(this, false, LongOperationWaiter.ImportTopologyGuid, string.Empty, -1, false);
         return;
