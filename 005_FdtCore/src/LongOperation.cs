@@ -114,7 +114,7 @@ namespace FdtCore
 		/// Falls back to the key itself when no resource exists, so a missing entry shows its name
 		/// instead of null.
 		/// </summary>
-		private static string GetText(string resourceName)
+		internal static string GetText(string resourceName)
 		{
 			return Properties.Resources.ResourceManager.GetString(resourceName, CultureInfo.CurrentCulture) ?? resourceName;
 		}

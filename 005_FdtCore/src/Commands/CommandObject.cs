@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using System.Windows.Input;
-using FdtCore.Properties;
 
 namespace FdtCore.Commands
 {
@@ -26,11 +24,19 @@ namespace FdtCore.Commands
             NameIdentifier = nameIdentifier;
         }
 
-        public event EventHandler CanExecuteChanged;
+        /// <summary>
+        /// What a command can do follows the device's state and the running operation, so it is
+        /// asked again whenever WPF requeries its commands.
+        /// </summary>
+        public event EventHandler CanExecuteChanged
+        {
+            add { CommandManager.RequerySuggested += value; }
+            remove { CommandManager.RequerySuggested -= value; }
+        }
 
         public string NameIdentifier { get; protected set; }
 
-        public virtual string Name => GetText(NameIdentifier);
+        public virtual string Name => LongOperation.GetText(NameIdentifier);
 
         public string ToolTip { get; protected set; }
 
@@ -46,11 +52,6 @@ namespace FdtCore.Commands
 
         public virtual void Execute(object parameter)
         {
-        }
-
-        internal static string GetText(string nameIdentifier)
-        {
-            return (string.IsNullOrEmpty(nameIdentifier) ? null : Resources.ResourceManager.GetString(nameIdentifier, CultureInfo.CurrentCulture)) ?? nameIdentifier;
         }
     }
 
@@ -69,7 +70,7 @@ namespace FdtCore.Commands
 
         public string NameIdentifier { get; }
 
-        public string Name => CommandObject.GetText(NameIdentifier);
+        public string Name => LongOperation.GetText(NameIdentifier);
 
         public string ToolTip { get; }
 
