@@ -91,8 +91,8 @@ namespace Architect
             }
 
             ProjectsManager.LoadFinished -= ProjectsManager_LoadFinished;
-            // The project is closed, keeping its lock, before the environment it belongs to is
-            // finalized.
+            // The project is closed before the environment it belongs to is finalized; its lock
+            // is released once the close has succeeded.
             ProjectsManager.CloseProject(unlockProject: false, runningAsync: false);
 
 
@@ -149,7 +149,8 @@ namespace Architect
         /// <summary> Closes the current project, prompting to save if desired. </summary>
         public static void CloseProject()
         {
-            // Releases the project's lock, unlike Shutdown, which keeps it.
+            // Releases the project's lock before closing, unlike Shutdown, which leaves that to
+            // the close.
             ProjectsManager?.CloseProject(unlockProject: true, runningAsync: false);
         }
 
