@@ -39,8 +39,6 @@ namespace OEMFDTContainer.Runtime
 
         internal UserInformation User { get; private set; }
 
-        internal ILogEventListener Listener { get; private set; }
-
         /// <summary>What the stand-in devices hold after a download, by DTM id.</summary>
         internal Dictionary<string, string> DeviceTags { get; } = new Dictionary<string, string>();
 
@@ -49,7 +47,6 @@ namespace OEMFDTContainer.Runtime
             CheckNotDisposed();
             Environment = environment;
             User = userInformation;
-            Listener = logEventListener;
         }
 
         /// <summary>Refuses while projects are open, unless forced, which closes them.</summary>

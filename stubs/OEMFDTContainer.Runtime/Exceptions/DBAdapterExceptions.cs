@@ -6,10 +6,6 @@ namespace OEMFDTContainer.Runtime.Callbacks.Exceptions
 {
     public class DbAdapter2Exception : Exception
     {
-        public DbAdapter2Exception()
-        {
-        }
-
         public DbAdapter2Exception(string message) : base(message)
         {
         }
