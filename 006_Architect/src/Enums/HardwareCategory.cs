@@ -18,8 +18,11 @@ namespace Architect.Enums
         /// <summary>The head of a Ponto remote.</summary>
         PontoHead = 35,
 
-        /// <summary>A Profibus module on the controller's backplane.</summary>
-        ProfibusBackplane = DeviceCategories.DPModuleCategory,
+        /// <summary>
+        /// A Profibus master module on the controller's backplane, whose remotes the controller's
+        /// project integrates.
+        /// </summary>
+        ProfibusBackplane = DeviceCategories.DPMasterCategory,
 
         /// <summary>The alive slot of a Ponto remote.</summary>
         AliveSlot = 37,
