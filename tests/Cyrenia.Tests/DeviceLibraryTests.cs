@@ -67,6 +67,10 @@ namespace Cyrenia.Tests
 
             Assert.Equal(new[] { "BASE_SCREW:1:Base with screw terminals", "BASE_SPRING:2:Base with spring terminals" },
                 DevdescManipulator.ParseProfibusBases(device).Select(b => b.Name + ":" + b.Value + ":" + b.Description.DefaultValue));
+
+            // The head stands on a base too: the bill of materials lists one for every Ponto module.
+            var head = new LibraryDevice { Name = "PO5063", Interfaces = document.GetDeviceInterfaces().ToList(), Languages = document.GetStrings(), StructTypes = document.GetStructTypes(), EnumTypes = document.GetEnumTypes() };
+            Assert.Equal("BASE_HEAD", Assert.Single(DevdescManipulator.ParseProfibusBases(head)).Name);
         }
 
         [Fact]
