@@ -99,7 +99,7 @@ namespace Architect.ArchitectureLevels
 
         /// <summary>
         /// Adds a Modbus protocol (a TypeModbus) to each Ethernet interface of the selected device,
-        /// with its links to the opposite protocols of the other devices.
+        /// under one number, with its links to the opposite protocols of the other devices.
         /// </summary>
         public void AddProtocol(object protocol)
         {
@@ -109,12 +109,12 @@ namespace Architect.ArchitectureLevels
                 return;
             }
 
-            int id = device.Nets.SelectMany(network => network.Protocols).Count() + 1;
+            int id = device.Nets.SelectMany(network => network.Protocols).Select(connection => connection.Id).DefaultIfEmpty().Max() + 1;
             foreach (Network network in device.Nets)
             {
                 ModbusConnection connection = HalfClusterRedundancyHelper.IsRedundantDevice(device)
-                    ? new RedundantModbusConnection(typeModbus.DisplayName(), device, network, typeModbus, id++)
-                    : new ModbusConnection(typeModbus.DisplayName(), device, network, typeModbus, id++);
+                    ? new RedundantModbusConnection(typeModbus.DisplayName(), device, network, typeModbus, id)
+                    : new ModbusConnection(typeModbus.DisplayName(), device, network, typeModbus, id);
                 connection.SetReferences(device, network);
                 network.Protocols.Add(connection);
                 NetworkPlanner.CreateLinks(connection);
@@ -125,15 +125,22 @@ namespace Architect.ArchitectureLevels
         }
 
         /// <summary>
-        /// Removes a Modbus protocol and its links.
+        /// Removes a Modbus protocol from each Ethernet interface of its device, with its links.
         /// </summary>
         public void RemoveProtocol(object protocol)
         {
-            if (protocol is ModbusConnection connection)
+            if (protocol is ModbusConnection removed)
             {
-                connection.ParentNet.Protocols.Remove(connection);
-                NetworkPlanner.RemoveLinks(connection);
-                connection.ParentDevice.SetChanges();
+                foreach (Network network in removed.ParentDevice.Nets)
+                {
+                    foreach (ModbusConnection connection in network.Protocols.Where(connection => connection.Id == removed.Id).ToList())
+                    {
+                        network.Protocols.Remove(connection);
+                        NetworkPlanner.RemoveLinks(connection);
+                    }
+                }
+
+                removed.ParentDevice.SetChanges();
                 ArchitectApplication.Instance.ActiveProject.HasChanges = true;
                 CommonNetworkBuilder.RefreshNetworks();
             }
