@@ -1031,9 +1031,8 @@ namespace Architect.ArchitectureLevels.DeviceComponents
         }
 
         /// <summary>
-        /// Every established Profibus link is dropped. Each protocol instance is cast straight to
-        /// ProfibusConnection, so the cast throws if the module holds a half cluster or redundancy
-        /// panel connection.
+        /// Every established Profibus link of the module's Profibus connections is dropped; its half
+        /// cluster and redundancy panel connections have none.
         /// </summary>
         private void ResetConnections()
         {
