@@ -31,6 +31,18 @@ namespace Cyrenia.Tests
         }
 
         [Fact]
+        public void TheProgramsVersionValidatesAsAReleaseVersion()
+        {
+            var version = new ApplicationVersion();
+
+            Assert.True(version.Validate());
+            Assert.Equal(Licensing.DevelopmentStage.Release, version.DevelopmentStage);
+            Assert.Equal(0, version.DevelopmentStageVersion);
+            Assert.Equal(1, version.MajorVersion);
+            Assert.Equal(0, version.MinorVersion);
+        }
+
+        [Fact]
         public void EveryResourceClassFindsItsResources()
         {
             Assert.Equal("Company", Properties.License.License_Company);
