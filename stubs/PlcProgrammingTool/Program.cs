@@ -1,4 +1,4 @@
-// Stand-in for the PLC programming tool (MasterTool IEC XE), a host program that cannot be had
+// Stand-in for the PLC programming tool, a host program that cannot be had
 // here. Cyrenia starts the tool with one of its scripts (Scripts/CreateProject.py,
 // UpdateProject.py, OpenProject.py) and the script's arguments; the tool runs the script in its
 // own scripting host. This stand-in does only the part Cyrenia reads back: it gives every device,
