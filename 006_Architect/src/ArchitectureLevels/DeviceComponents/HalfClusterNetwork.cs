@@ -282,6 +282,8 @@ namespace Architect.ArchitectureLevels.DeviceComponents
 					// as modified for integration.
 					this.ModifiedForIntegration = ArchitectApplication.Instance.IsLoadingProject ? this.ModifiedForIntegration : true;
 					this.OnPropertyChanged("IPAddressingMethod");
+					// The method decides which addresses are checked, so their list is read again.
+					this.OnPropertyChanged("VerifiableIPAddresses");
 				}
 			}
 		}
