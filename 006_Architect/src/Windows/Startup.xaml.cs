@@ -22,6 +22,13 @@ namespace Architect.Windows
         OnSuccess);
     }
 
+    private void NewProject_Click(
+      object sender, RoutedEventArgs e)
+    {
+      if (new CreateProjectWindow(this).ShowDialog().GetValueOrDefault())
+        OnSuccess();
+    }
+
     private void OpenProject_Click(
       object sender, RoutedEventArgs e)
     {
