@@ -100,6 +100,8 @@ namespace Cyrenia.Tests
             Assert.Equal("5432", port.Value);
             port.Value = "-1";
             Assert.Equal("5432", port.Value);
+            port.Value = string.Empty;
+            Assert.Equal("5432", port.Value);
             port.Value = "65535";
             Assert.Equal("65535", port.Value);
         }

@@ -4,7 +4,7 @@ using System.Runtime.Serialization;
 namespace Architect.BaseObjects.TcpNetwork
 {
     /// <summary>
-    /// A TCP port field: empty, or a number from 0 to 65535.
+    /// A TCP port field: a number from 0 to 65535, never empty, since the server settings parse it.
     /// </summary>
     [DataContract]
     public class VerifiableTcpPortValue : VerifiableField
@@ -13,10 +13,9 @@ namespace Architect.BaseObjects.TcpNetwork
 
         public override bool IsValidInputValue(string value)
         {
-            return string.IsNullOrEmpty(value)
-                || (Verifications.Validations.IsNumbersOnly(value, false)
-                    && int.TryParse(value, NumberStyles.None, CultureInfo.InvariantCulture, out int port)
-                    && port <= MaximumPort);
+            return Verifications.Validations.IsNumbersOnly(value, false)
+                && int.TryParse(value, NumberStyles.None, CultureInfo.InvariantCulture, out int port)
+                && port <= MaximumPort;
         }
     }
 }
