@@ -39,7 +39,7 @@ namespace Architect.ArchitectureLevels.DeviceComponents
         /// <summary>
         /// List of known errors.
         /// </summary>
-        private readonly IEnumerable<int> knownErrorValues = Enum.GetValues(typeof(NextoDeviceProjectErrorCode)).Cast<int>();
+        private IEnumerable<int> knownErrorValues = Enum.GetValues(typeof(NextoDeviceProjectErrorCode)).Cast<int>();
 
         /// <summary>
         /// List of profibus remotes to integration.
@@ -385,6 +385,17 @@ namespace Architect.ArchitectureLevels.DeviceComponents
             // Descriptions may use {0} for the tool name, {1} for the half-cluster redundancy text
             // and {2} for the profile, the three a project's license is checked on.
             return string.Format(CultureInfo.CurrentCulture, exitCode.Description(), "MasterTool IEC XE", Resources.Shared_HalfClusterRedundancy, Resources.Properties_Profile);
+        }
+
+        /// <summary>
+        /// Deserialisation runs no field initialisers, so a reopened project sets them here.
+        /// </summary>
+        [OnDeserialized]
+        private void OnDeserialized(StreamingContext context)
+        {
+            this.knownErrorValues = Enum.GetValues(typeof(NextoDeviceProjectErrorCode)).Cast<int>();
+            this.profibusRemotes = new List<RemoteIntegration>();
+            this.profibusModules = new List<ModuleOfRemoteIntegration>();
         }
 
         /// <summary>
