@@ -3,6 +3,8 @@ using System.Windows;
 using System.Windows.Controls;
 using Architect.ArchitectureLevels;
 using Architect.BaseObjects;
+using Architect.BaseObjects.Library;
+using Architect.Networks;
 
 namespace Architect.CustomControls
 {
@@ -23,6 +25,12 @@ namespace Architect.CustomControls
             foreach (ArchitectureLevelDevice device in ArchitectApplication.Instance.ActiveProject.ArchitectureLevelsSegment.AllDevices)
             {
                 device.ProcessListMaterials(products);
+            }
+
+            // Each Ethernet bus of the physical view takes switches and a cable per connector.
+            foreach (LinkingPoint[] bus in CommonNetworkBuilder.EthernetBuses(ArchitectApplication.Instance.ActiveProject.ArchitectureLevelsSegment))
+            {
+                EthernetSwitchInfo.ProcessListMaterials(products, bus.Length);
             }
 
             Materials.ItemsSource = products;

@@ -137,6 +137,16 @@ namespace Architect.Networks
             }
         }
 
+        /// <summary>
+        /// The Ethernet buses: the connectors of the interfaces on one subnet, where more than one
+        /// interface is on it.
+        /// </summary>
+        internal static IEnumerable<LinkingPoint[]> EthernetBuses(ArchitectureEnvironment environment)
+        {
+            var subnets = environment.AllDevices.SelectMany(device => device.Nets).GroupBy(SubnetOf).Where(subnet => subnet.Key != null && subnet.Count() > 1);
+            return subnets.Select(subnet => subnet.SelectMany(PointsOf).ToArray());
+        }
+
         internal static IEnumerable<ProfibusConnection> GetProfibusConnections(ArchitectureEnvironment environment)
         {
             return ProtocolInstances(environment).Select(instance => instance.Value).OfType<ProfibusConnection>();
@@ -180,11 +190,9 @@ namespace Architect.Networks
             PhysicalNetworks.Clear();
             LogicalNetworks.Clear();
 
-            // Ethernet interfaces on one subnet make a bus.
-            var subnets = environment.AllDevices.SelectMany(device => device.Nets).GroupBy(SubnetOf).Where(subnet => subnet.Key != null && subnet.Count() > 1);
-            foreach (var subnet in subnets)
+            foreach (LinkingPoint[] bus in EthernetBuses(environment))
             {
-                AddNetwork(PhysicalNetworks, NetworkType.PhysicalEthernet, NetworkDrawing.LowestPriority, subnet.SelectMany(PointsOf));
+                AddNetwork(PhysicalNetworks, NetworkType.PhysicalEthernet, NetworkDrawing.LowestPriority, bus);
             }
 
             foreach (ProfibusConnection master in GetProfibusConnections(environment).Where(connection => connection.ProtocolType == ProfibusType.DPMaster))
