@@ -171,8 +171,8 @@ namespace Architect
                 // If the IP does not parse, nothing is saved and no connection is attempted.
                 if (TryParseServerIP())
                 {
-                    // The port must be numeric, or int.Parse throws on the worker. The password is
-                    // stored only in encrypted form.
+                    // The port field holds only a number up to 65535 (VerifiableTcpPortValue), so
+                    // int.Parse cannot throw here. The password is stored only in encrypted form.
                     ConnectionContext.GetCurrent().Update(ipAddress, int.Parse(ServerPort.Value, provider: CultureInfo.InvariantCulture), ServerUser, SafetyManager.GetSafe().Encrypt(SecureServerPassword));
 
                     // Saved before TryConnectLocal, which connects using the configuration.
