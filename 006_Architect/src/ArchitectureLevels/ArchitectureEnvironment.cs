@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.Linq;
@@ -36,6 +38,7 @@ namespace Architect.ArchitectureLevels
             ControlLevel = new ControlLevel();
             IOLevel = new IOLevel();
             NetworkPlanner = new NetworkPlanner(this);
+            FollowDevices();
         }
 
         public event PropertyChangedEventHandler PropertyChanged;
@@ -246,6 +249,50 @@ namespace Architect.ArchitectureLevels
             NetworkPlanner = NetworkPlanner ?? new NetworkPlanner(this);
             NetworkPlanner.Environment = this;
             CommonNetworkBuilder.SetReferences(this);
+            FollowDevices();
+        }
+
+        /// <summary>
+        /// Rebuilds the networks when a level's devices, a device's modules or interfaces, or the
+        /// address or mask of an interface change, so that the drawn networks follow the model.
+        /// </summary>
+        private void FollowDevices()
+        {
+            SupervisionLevel.Devices.CollectionChanged += Devices_CollectionChanged;
+            ControlLevel.Devices.CollectionChanged += Devices_CollectionChanged;
+            IOLevel.Devices.CollectionChanged += Devices_CollectionChanged;
+            foreach (ArchitectureLevelDevice device in AllDevices)
+            {
+                FollowDevice(device);
+            }
+        }
+
+        private static void FollowDevice(ArchitectureLevelDevice device)
+        {
+            device.Nets.ListChanged += DeviceParts_ListChanged;
+            if (device is ModularDevice modularDevice)
+            {
+                modularDevice.Modules.ListChanged += DeviceParts_ListChanged;
+            }
+        }
+
+        private static void Devices_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            foreach (ArchitectureLevelDevice device in e.NewItems ?? Array.Empty<object>())
+            {
+                FollowDevice(device);
+            }
+
+            CommonNetworkBuilder.RefreshNetworks();
+        }
+
+        private static void DeviceParts_ListChanged(object sender, ListChangedEventArgs e)
+        {
+            // An item added, removed or reset, or an address that decides the interface's subnet.
+            if (e.ListChangedType != ListChangedType.ItemChanged || e.PropertyDescriptor?.Name == nameof(Network.IPAddress) || e.PropertyDescriptor?.Name == nameof(Network.SubnetworkMask))
+            {
+                CommonNetworkBuilder.RefreshNetworks();
+            }
         }
     }
 }
