@@ -1,7 +1,7 @@
 // Stand-in for the FDT container runtime (OEMFDTContainer.Runtime): the runtime frame, in memory.
 // It keeps the environment it is started with, opens projects through the project environment's
 // database adapter and keeps nothing of its own: a project's DTMs, topology and custom attributes
-// are read from its project record and written back to it on save.
+// are read from its project record and written back to it on save, with the project's own data.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -149,7 +149,10 @@ namespace OEMFDTContainer.Runtime
 
         internal TopologyTree Tree => (TopologyTree)Topology;
 
-        /// <summary>Writes the DTMs, the topology and the custom attributes to the project record.</summary>
+        /// <summary>
+        /// Writes the project's own data (its name), its custom attributes, the DTMs and the
+        /// topology to the project record.
+        /// </summary>
         public void SaveProject(bool saveAs)
         {
             if (DataAccessMode == DataAccessModeEnum.ReadOnly)
@@ -158,7 +161,11 @@ namespace OEMFDTContainer.Runtime
             }
 
             Events.OnProgress(this, ProgressEventArgs.ProgressType.ProjectSave, 0, true);
-            Write(record, dataRecord => dataRecord.SaveCustomAttributes(((CustomAttributes)CustomAttributes).ToXml()));
+            Write(record, dataRecord =>
+            {
+                dataRecord.SaveEngineeringData(Encoding.UTF8.GetBytes(new XElement("Project", new XAttribute("Name", ProjectName)).ToString()));
+                dataRecord.SaveCustomAttributes(((CustomAttributes)CustomAttributes).ToXml());
+            });
 
             List<string> savedDtms = Ids(record.DTMTable.Count(), index => record.DTMTable[index].DTMID);
             foreach (DtmListItem dtm in DtmList.Items)

@@ -11,6 +11,8 @@ using DataManagement.AutomationData;
 using DataManagement.CommonData;
 using DataManagement.FdtData;
 using DataManagement.Security;
+using FdtCore;
+using FdtCore.Catalog;
 using Npgsql;
 using OEMFDTContainer.Runtime;
 using OEMFDTContainer.Runtime.Callbacks;
@@ -145,6 +147,30 @@ namespace Cyrenia.Tests
             Assert.Empty(errors);
         }
 
+        [Fact]
+        public void AContainerProjectWithADeviceSavedOnTheServerIsFoundAndReopensWithIt()
+        {
+            ConnectionContext context = Start(ConnectionStrategy.Server);
+            string projectId = Guid.NewGuid().ToString();
+            FdtEnvironment environment = StartFdt();
+            CatalogEntry modem = environment.Catalog.CommunicationDtms.Single(entry => entry.Name == "HART Modem");
+            IFrameProject project = environment.RuntimeFrame.CreateProject(projectId, environment, environment);
+            string deviceId = project.DTMs.AddDtm(TypeInfoProvider.Create(modem.OriginalData)).DTMID;
+            project.Topology.AddDTM(deviceId, null, null, true);
+            project.SaveProject(false);
+            Assert.True(Save(context, new Guid(projectId), "Plant", environment.FdtFrameAdapter));
+            environment.Finalize(true);
+
+            Start(ConnectionStrategy.Server);
+            environment = StartFdt();
+            Assert.True(environment.FdtFrameAdapter.Exists(projectId));
+            project = environment.RuntimeFrame.OpenProject(projectId, environment, environment.DataAccessMode, out _, environment);
+            Assert.Equal(new[] { "HART Modem" }, project.DTMs.Select(dtm => dtm.TAG));
+            Assert.True(project.Topology.RootNodes.Contains(deviceId));
+            environment.Finalize(true);
+            Assert.Empty(errors);
+        }
+
         public void Dispose()
         {
             folder.Dispose();
@@ -201,6 +227,14 @@ namespace Cyrenia.Tests
         private IFdtFrameAdapter CreateFdtAdapter()
         {
             return FdtFrameAdapterFactory.Create(folder.File("catalog.xml"));
+        }
+
+        /// <summary>As FdtFrame.Startup does, with the catalogue updated.</summary>
+        private FdtEnvironment StartFdt()
+        {
+            FdtEnvironment environment = FdtEnvironment.Create(folder.Path, folder.File("FDT XML Schemas"), folder.File("catalog.xml"));
+            FdtCoreTests.UpdateCatalog(environment);
+            return environment;
         }
 
         /// <summary>What the FDT container stores for a new project: one DTM with two data blocks, one node.</summary>

@@ -181,7 +181,7 @@ namespace Cyrenia.Tests
             };
         }
 
-        private static void UpdateCatalog(FdtEnvironment environment)
+        internal static void UpdateCatalog(FdtEnvironment environment)
         {
             using (var finished = new ManualResetEventSlim())
             {
