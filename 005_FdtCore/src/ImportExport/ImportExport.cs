@@ -97,6 +97,10 @@ namespace FdtCore.ImportExport
       ITopologyNode importedNode,
       IDTMListItem dtmListItem)
     {
+      // Recorded as added, as a DTM added by hand is, so the next save does not take it for one
+      // another user deleted.
+      environment.NetworkTopology.UpdateAddedItems(dtmListItem.DTMID);
+
       // Imported nodes do not advance progress, because ImportProgress already does that for each
       // node.
       return !IsCancelRequested;
