@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Architect;
 using Architect.ArchitectureLevels.DeviceComponents;
 using Licensing;
 using Licensing.ALM;
@@ -11,6 +12,8 @@ namespace Cyrenia.Tests
     {
         /// <summary>The Pro feature of the program: creating or updating a controller's project.</summary>
         private static readonly int ProFeature = new NextoProjectGenerator().FeatureId;
+
+        private static readonly ApplicationIdentification Program = new ApplicationIdentification();
 
         [Fact]
         public void WithoutDongleTheLicenceIsLiteAndAProFeatureIsRefusedWithItsMessage()
@@ -35,14 +38,15 @@ namespace Cyrenia.Tests
             var errors = new List<ActivationError>();
             service.LicenseError += (sender, e) => errors.Add(e.Error);
 
-            Assert.False(service.ActivateLicense("Veltebex Automation", "0000-0000", "not-a-key"));
+            Assert.False(service.ActivateLicense(Program.CompanyName, "0000-0000", "not-a-key"));
             Assert.Equal(ActivationError.InvalidLicense, Assert.Single(errors));
             Assert.True(service.IsDefaultLicense());
         }
 
+        /// <summary>As ArchitectLicensing does, with the program's identification.</summary>
         private static void InitializeAsTheProgramDoes()
         {
-            LicensingContext.Initialize(new WlmService(), applicationName: "Cyrenia", companyName: "Veltebex Automation", companyShortName: "Veltebex");
+            LicensingContext.Initialize(new WlmService(), applicationName: Program.Name, companyName: Program.CompanyName, companyShortName: Program.CompanyShortName);
         }
     }
 }
