@@ -42,15 +42,7 @@ namespace OEMFDTContainer.Runtime
 
         IEnvironmentGui EnvironmentGui { get; }
 
-        IEnvironmentCommChannels EnvironmentCommChannels { get; }
-
-        IMultiUserEnvironment MultiUserEnvironment { get; }
-
         IDTMCallbackInterceptor CallbackInterceptor { get; }
-
-        IClrExtensionManager ClrExtensionManager { get; }
-
-        ICustomBusAddressProvider CustomBusAddressProvider { get; }
     }
 
     public interface IFrameProject

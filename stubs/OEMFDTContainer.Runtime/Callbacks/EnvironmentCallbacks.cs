@@ -1,9 +1,9 @@
 // Stand-in for the FDT container runtime (OEMFDTContainer.Runtime): the callbacks the frame
 // application implements for the runtime (user interface, multi-user, DTM callback interception)
-// and the windows it hands out. Only the members the project implements or calls.
+// and the windows it hands out. Only the members the runtime or the project calls, and the types
+// the project's own implementations of them name.
 using System;
 using System.Windows;
-using Fdt.Frame.Ui;
 using Jigfdt.Fdt100;
 
 namespace OEMFDTContainer.Runtime.Callbacks
@@ -12,17 +12,7 @@ namespace OEMFDTContainer.Runtime.Callbacks
 
     public interface IEnvironmentGui
     {
-        string GetWindowCaption(string dtmId, string defaultCaption, bool defaultCaptionIsApplicationId);
-
-        bool NotifyUiFunctionFailedToClose(string dtmId, UiFunction uiFunction, string dtmTag, bool unexpectedError);
-
-        IEnvironmentDialog OpenDialog(string dtmId, string caption, bool captionIsApplicationId, bool sizable, IEnvironmentWindowCallback callback);
-
         IEnvironmentWindow OpenWindow(string dtmId, string caption, string functionId, bool isDefaultOfflineWindow, bool isDefaultOnlineWindow, bool captionIsApplicationId, bool sizable, IEnvironmentWindowCallback callback);
-
-        DTMDialog.ResultMessageEnum ShowDialog(string dtmId, string text, string caption, DTMDialog.MessageButtonsEnum buttons, DTMDialog.MessageTypeEnum type, DTMDialog.DefaultMessageButtonsEnum defaultButton, string helpFile, string helpContext);
-
-        IProgressUi ShowProgress(string dtmId, string caption, CancelEventHandler cancelCallback);
     }
 
     public interface IEnvironmentDialog
@@ -38,16 +28,6 @@ namespace OEMFDTContainer.Runtime.Callbacks
     /// </summary>
     public interface IEnvironmentWindow
     {
-        bool Sizable { get; set; }
-
-        object AddActiveXControl(string progId);
-
-        void AddWinFormsControl(System.Windows.Forms.Control control);
-
-        void RequestFocus();
-
-        void Resize(int height, int width);
-
         /// <summary>The DTM asks to close; false refuses.</summary>
         bool OnDtmCloseRequest();
 
@@ -69,8 +49,6 @@ namespace OEMFDTContainer.Runtime.Callbacks
 
     public interface IMultiUserEnvironment
     {
-        /// <returns>True to retry.</returns>
-        bool DTMDataSynchronizationFailed(string dtmId);
     }
 
     /// <summary>
@@ -79,8 +57,6 @@ namespace OEMFDTContainer.Runtime.Callbacks
     public interface IDTMCallbackInterceptor
     {
         IFdtContainer GetEnvironment(string dtmId, IFdtContainer fdtContainer);
-
-        void SetStatemachine(IDTMStatemachineManipulator stateMachineManipulator);
     }
 
     public interface IDTMStatemachineManipulator

@@ -4,7 +4,6 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Drawing;
-using System.IO;
 
 namespace OEMFDTContainer.Runtime.Callbacks
 {
@@ -23,34 +22,22 @@ namespace OEMFDTContainer.Runtime.Callbacks
         void DeleteProjectRecord(string projectName);
     }
 
-    public delegate void DBRecordLockEventHandler(object sender, UserInformation userInformation);
-
-    public delegate void DBRecordDataChangedEventHandler(object sender, UserInformation userInformation, string changedData, string changeInfo);
-
     /// <summary>
-    /// The events of a record; the record raises them through the On methods.
+    /// The events of a record, which the record raises through the On methods. Nothing here
+    /// listens to a record, so raising one reaches no one.
     /// </summary>
     public class DBRecordEvents2
     {
-        public event DBRecordLockEventHandler Locked;
-
-        public event DBRecordLockEventHandler Unlocked;
-
-        public event DBRecordDataChangedEventHandler DataChanged;
-
         public void OnLocked(object sender, UserInformation userInformation)
         {
-            Locked?.Invoke(sender, userInformation);
         }
 
         public void OnUnlocked(object sender, UserInformation userInformation)
         {
-            Unlocked?.Invoke(sender, userInformation);
         }
 
         public void OnDataChanged(object sender, UserInformation userInformation, string changedData, string changeInfo)
         {
-            DataChanged?.Invoke(sender, userInformation, changedData, changeInfo);
         }
     }
 
@@ -58,13 +45,9 @@ namespace OEMFDTContainer.Runtime.Callbacks
     {
         bool IsLocked { get; }
 
-        DBRecordEvents2 Events { get; }
-
         bool Lock(UserInformation userInformation, out UserInformation lockedByUser);
 
         void Unlock();
-
-        void TriggerDataChangedEvent(string changedData, string changeInfo);
     }
 
     /// <summary>
@@ -86,8 +69,6 @@ namespace OEMFDTContainer.Runtime.Callbacks
         string ProjectName { get; }
 
         string ProjectID { get; }
-
-        string BulkDataRootPath { get; }
 
         IDTMTable2 DTMTable { get; }
 
@@ -186,13 +167,9 @@ namespace OEMFDTContainer.Runtime.Callbacks
     }
 
     /// <summary>
-    /// Stream access to the catalogue; the caller closes the streams.
+    /// Stream access to the catalogue, which the adapters' catalogue records offer.
     /// </summary>
     public interface IDtmCatalogRecordStream
     {
-        /// <returns>The stream, or null when there is no catalogue yet.</returns>
-        Stream OpenReadStream();
-
-        Stream OpenWriteStream();
     }
 }

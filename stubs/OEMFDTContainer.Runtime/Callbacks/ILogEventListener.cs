@@ -5,7 +5,5 @@ namespace OEMFDTContainer.Runtime.Callbacks
     public interface ILogEventListener
     {
         void LogEvent(LogEvent eventData);
-
-        void NotifyAuditTrail(AuditTrailEvent eventData);
     }
 }
