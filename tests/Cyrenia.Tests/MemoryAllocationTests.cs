@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.IO;
 using System.Linq;
-using System.Runtime.Serialization.Json;
 using Architect.BaseObjects;
 using Architect.Enums;
 using Architect.IECLanguageManager;
@@ -149,14 +147,7 @@ namespace Cyrenia.Tests
             saved.GetAllocation(IECMemorySectionType.Q, IECMemoryAllocationType.DigitalInputsEPT).Size = 32;
             saved.OperationOverrideSwitchAddress = new IECAddress(IECMemorySectionType.I, 12, 5);
 
-            var serializer = new DataContractJsonSerializer(typeof(IECMemory));
-            IECMemory opened;
-            using (var stream = new MemoryStream())
-            {
-                serializer.WriteObject(stream, saved);
-                stream.Position = 0;
-                opened = (IECMemory)serializer.ReadObject(stream);
-            }
+            IECMemory opened = ProjectFileTests.Reopened(saved);
 
             var allocations = saved.Sections.SelectMany(section => section.Descendants()).ToList();
             var reopened = opened.Sections.SelectMany(section => section.Descendants()).ToList();

@@ -16,21 +16,27 @@ namespace Cyrenia.Tests
         {
             var saved = new NextoDeviceProject("Plc", Guid.NewGuid());
 
-            // The architecture is saved and read with a DataContractJsonSerializer, the device's
-            // project under its own contract.
-            var serializer = new DataContractJsonSerializer(typeof(NextoDeviceProject));
-            NextoDeviceProject opened;
-            using (var stream = new MemoryStream())
-            {
-                serializer.WriteObject(stream, saved);
-                stream.Position = 0;
-                opened = (NextoDeviceProject)serializer.ReadObject(stream);
-            }
+            NextoDeviceProject opened = Reopened(saved);
 
             var exitCode = (int)NextoDeviceProjectErrorCode.InvalidCpuForLicense;
             Assert.Equal(saved.ProjectName, opened.ProjectName);
             Assert.NotNull(saved.GetErrorDetails(exitCode));
             Assert.Equal(saved.GetErrorDetails(exitCode), opened.GetErrorDetails(exitCode));
+        }
+
+        /// <summary>
+        /// The architecture is saved and read with a DataContractJsonSerializer, each part under its
+        /// own contract.
+        /// </summary>
+        internal static T Reopened<T>(T saved)
+        {
+            var serializer = new DataContractJsonSerializer(typeof(T));
+            using (var stream = new MemoryStream())
+            {
+                serializer.WriteObject(stream, saved);
+                stream.Position = 0;
+                return (T)serializer.ReadObject(stream);
+            }
         }
     }
 }
