@@ -527,6 +527,8 @@ namespace Architect.ArchitectureLevels
                     this.NotifyProfibusMaster();
                 }
 
+                this.NotifyProtocolInstances();
+
                 return true;
             }
 
@@ -579,6 +581,7 @@ namespace Architect.ArchitectureLevels
             this.SortRackSlotModules();
             this.NotifyHasRemovableModules();
             this.NotifyProfibusMaster();
+            this.NotifyProtocolInstances();
             // The module's draw is returned to the budget.
             this.CurrentConsumption += plcModule.CurrentConsumption;
             // A removed I/O module may lift a rack restriction, so the whole list is rebuilt

@@ -94,9 +94,10 @@ namespace Architect.Networks {
 
             set {
                 // value counts the placeholder at index 0, so value - 1 indexes ProfibusLinks. A
-                // value of 0 gives -1, which clears every link.
+                // value of 0 gives -1, which clears every link. A negative value is no entry of the
+                // list (a selector cleared when it moves to another device) and leaves the links.
                 int profibusLinkIndex = value - 1;
-                if (this.ProtocolType == ProfibusType.DPSlave) {
+                if (this.ProtocolType == ProfibusType.DPSlave && value >= 0) {
                     //Only check when is from association and is linkable
                     if (value > 0 && !ArchitectApplication.Instance.IsLoadingProject && this.SlaveAvailableNetworks[value].MasterConnection.ParentDevice.IsLocked) {
                         CustomMessageBox.Show(string.Format(CultureInfo.CurrentCulture, Resources.ProtocolLink_ConnectionCannotBeEstablished), ArchitectApplication.Instance.ApplicationName, MessageBoxImage.Warning);
