@@ -315,7 +315,7 @@ namespace OEMFDTContainer.Utility
 			{
 				// Contains compares the boxed enum values with Equals, so a listed type matches by
 				// value.
-				isEventFiltered = _filters.Contains(eventType);
+				isEventFiltered = !_filters.Contains(eventType);
 			}
 
 			return isEventFiltered;

@@ -35,7 +35,7 @@ namespace Cyrenia.Tests
             using (var temp = new TempFolder())
             {
                 var path = temp.File("events.log");
-                var recorder = new EventFileRecorder(path, 10) { Filters = new[] { LogEventTypeEnum.Trace } };
+                var recorder = new EventFileRecorder(path, 10) { Filters = new[] { LogEventTypeEnum.Information } };
                 Assert.Throws<ArgumentOutOfRangeException>(() => recorder.LogFileEventCountLimit = 0);
                 Assert.Throws<ApplicationException>(() => recorder.StopRecording());
 
