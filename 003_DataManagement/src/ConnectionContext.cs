@@ -212,6 +212,7 @@ namespace DataManagement
         internal void SetCurrentRemoteId(string remoteEnvironmentId)
         {
             Connection = ConnectionStrategy.Server;
+            CurrentConnectionId = remoteEnvironmentId;
             CurrentRemoteId = remoteEnvironmentId;
         }
 
