@@ -131,10 +131,10 @@ namespace DataManagement.FdtData
                 throw new InvalidItemException("Item does not exist");
             }
 
-            // Removal requires the unlocked state, the opposite of adding.
-            if (IsLocked)
+            // Removal requires the locked state, like adding.
+            if (!IsLocked)
             {
-                throw new InvalidLockStateException("The DTM instance data items were not unlocked before starting the operation");
+                throw new InvalidLockStateException("The DTM instance data items were not locked before starting the operation");
             }
 
             // The removed block is kept until the next Save, which deletes its server row.
