@@ -119,8 +119,8 @@ namespace DataManagement.FdtData
             }
 
             // The record is parked for server deletion before it leaves the live set; removing the
-            // same id twice without a save in between makes Add throw on the duplicate key.
-            this.DtmsToRemove.Add(id, record);
+            // same id again before a save replaces the parked entry for that id.
+            this.DtmsToRemove[id] = record;
             _ = this.dtms.Remove(id);
         }
 
