@@ -123,7 +123,7 @@ namespace DataManagement.FdtData
 
         /// <summary>
         /// Server deletions run before the remaining DTMs are saved. Each id leaves the pending
-        /// list right after its Remove call, whose result is not checked.
+        /// list only when its Remove call succeeds.
         /// </summary>
         private bool SaveDtms()
         {
@@ -131,8 +131,14 @@ namespace DataManagement.FdtData
 
             foreach (Guid dtmId in this.dtmsContainer.GetToRemove())
             {
-                this.DtmsDeleteHandler.Remove(dtmId);
-                this.dtmsContainer.ConfirmRemoved(dtmId);
+                if (this.DtmsDeleteHandler.Remove(dtmId))
+                {
+                    this.dtmsContainer.ConfirmRemoved(dtmId);
+                }
+                else
+                {
+                    successful = false;
+                }
             }
 
             foreach (DtmRecord dtm in this.dtmsContainer.GetEnumerable())
@@ -164,8 +170,14 @@ namespace DataManagement.FdtData
             // node is written.
             foreach (Guid nodeId in this.nodesContainer.GetToRemove())
             {
-                this.NodeDeleteHandler.Remove(nodeId);
-                this.nodesContainer.ConfirmRemoved(nodeId);
+                if (this.NodeDeleteHandler.Remove(nodeId))
+                {
+                    this.nodesContainer.ConfirmRemoved(nodeId);
+                }
+                else
+                {
+                    successful = false;
+                }
             }
 
             foreach (TopologyRecord node in this.nodesContainer.GetEnumerable())
