@@ -191,7 +191,10 @@ namespace DataManagement.PersistencyContexts
                 DirectoryInfo projectDirectory = new DirectoryInfo(newDirectory);
                 foreach (FileInfo file in projectDirectory.GetFiles())
                 {
-                    string filePath = file.FullName.Replace(currentDirectoryName, newDirectoryName);
+                    string fileName = file.Name.StartsWith(currentDirectoryName, StringComparison.InvariantCulture)
+                        ? newDirectoryName + file.Name.Substring(currentDirectoryName.Length)
+                        : file.Name;
+                    string filePath = Path.Combine(file.DirectoryName, fileName);
                     if (!string.Equals(file.FullName, filePath, StringComparison.InvariantCulture))
                     {
                         File.Move(file.FullName, filePath);
