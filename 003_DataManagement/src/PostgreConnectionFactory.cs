@@ -29,17 +29,25 @@ namespace DataManagement
         internal NpgsqlConnection Create(string databaseName)
         {
             var securePass = SafetyManager.GetSafe().Decrypt(environment.Pass);
-            return new NpgsqlConnection(
-                    new NpgsqlConnectionStringBuilder
-                    {
-                        Host = environment.IPAddressServer.ToString(),
-                        Port = environment.Port,
-                        Username = environment.User,
-                        Password = Marshal.PtrToStringUni(Marshal.SecureStringToBSTR(securePass)),
-                        Database = databaseName,
-                        Timeout = environment.Timeout
-                    }
-                    .ToString());
+            var passPtr = Marshal.SecureStringToBSTR(securePass);
+            try
+            {
+                return new NpgsqlConnection(
+                        new NpgsqlConnectionStringBuilder
+                        {
+                            Host = environment.IPAddressServer.ToString(),
+                            Port = environment.Port,
+                            Username = environment.User,
+                            Password = Marshal.PtrToStringUni(passPtr),
+                            Database = databaseName,
+                            Timeout = environment.Timeout
+                        }
+                        .ToString());
+            }
+            finally
+            {
+                Marshal.ZeroFreeBSTR(passPtr);
+            }
         }
     }
 }
