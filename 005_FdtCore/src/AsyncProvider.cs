@@ -1,4 +1,6 @@
 using System;
+using System.Diagnostics;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Threading;
@@ -9,11 +11,21 @@ namespace FdtCore
     {
         /// <summary>
         /// Fire and forget: the caller cannot await completion, and an exception from action is not
-        /// returned to it.
+        /// returned to it. It goes to the caller's synchronization context, as on the UI thread,
+        /// where the program reports it; a caller without one, as a worker thread, gets it traced,
+        /// since it would otherwise end the process.
         /// </summary>
         public static async void Run(Action action)
         {
-            await Task.Run(action).ConfigureAwait(false);
+            var callerContext = SynchronizationContext.Current;
+            try
+            {
+                await Task.Run(action).ConfigureAwait(false);
+            }
+            catch (Exception ex) when (callerContext == null)
+            {
+                Trace.TraceError(ex.ToString());
+            }
         }
 
         public static void RunInUIThread(Action action)
