@@ -51,7 +51,7 @@ namespace FdtCore.Project
         {
             get
             {
-                string accessMode = Properties.Resources.ResourceManager.GetString(AccessModeIdentifier, CultureInfo.CurrentCulture);
+                string accessMode = AccessModeIdentifier == null ? null : Properties.Resources.ResourceManager.GetString(AccessModeIdentifier, CultureInfo.CurrentCulture);
 
                 if (accessMode == null)
                 {
@@ -447,6 +447,8 @@ namespace FdtCore.Project
                 MessageProvider.Report(this, null,
                     string.Format(CultureInfo.CurrentCulture, Properties.Resources.ProjectEnvironment_ErrorTryingCloseProject),
                     string.Format(CultureInfo.CurrentCulture, Properties.Resources.ProjectEnvironment_NotPossibleToCloseProject));
+
+                return false;
             }
 
             return true;
