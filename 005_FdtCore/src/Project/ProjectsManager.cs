@@ -125,7 +125,15 @@ namespace FdtCore.Project
         {
             LongOperationWaiter.Wait(LongOperationWaiter.SynchronizeGuid);
 
-            if (CurrentProjectEnvironment == null) return;
+            if (CurrentProjectEnvironment == null)
+            {
+                if (runningAsync)
+                {
+                    LongOperationWaiter.SetCurrentOperation(false, LongOperationWaiter.SynchronizeGuid);
+                }
+
+                return;
+            }
 
             try
             {
@@ -147,7 +155,15 @@ namespace FdtCore.Project
         {
             LongOperationWaiter.Wait(LongOperationWaiter.SaveGuid);
 
-            if (CurrentProjectEnvironment == null) return;
+            if (CurrentProjectEnvironment == null)
+            {
+                if (runningAsync)
+                {
+                    LongOperationWaiter.SetCurrentOperation(false, LongOperationWaiter.SaveGuid);
+                }
+
+                return;
+            }
 
             try
             {
@@ -173,7 +189,15 @@ namespace FdtCore.Project
         {
             LongOperationWaiter.Wait(LongOperationWaiter.CloseGuid);
 
-            if (CurrentProjectEnvironment == null) return;
+            if (CurrentProjectEnvironment == null)
+            {
+                if (runningAsync)
+                {
+                    LongOperationWaiter.SetCurrentOperation(false, LongOperationWaiter.CloseGuid);
+                }
+
+                return;
+            }
 
             try
             {
