@@ -20,6 +20,7 @@ namespace FdtCore
             settings.DtdProcessing = DtdProcessing.Prohibit;
             //FailOnExternalResourceResolution
             settings.XmlResolver = null;
+            settings.CloseInput = true;
             // The returned reader wraps this stream, so the caller owns and disposes it.
             var textReader = new StreamReader(filePath);
             return XmlReader.Create(textReader, settings);
