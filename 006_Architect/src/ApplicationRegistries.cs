@@ -56,7 +56,7 @@ namespace Architect
         {
             return InstalledApplicationPaths
                 .Where(app => app.Name.StartsWith(applicationShortName, StringComparison.CurrentCulture))
-                .SingleOrDefault()?.Path;
+                .FirstOrDefault()?.Path;
         }
 
         /// <summary>
