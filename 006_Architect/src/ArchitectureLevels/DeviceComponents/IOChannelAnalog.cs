@@ -126,7 +126,7 @@ namespace Architect.ArchitectureLevels.DeviceComponents
 
             // Alarm channels are created once, from the alarm parameters present on the first
             // call; later calls only update them, so a parameter added afterwards gets no channel.
-            if (!alarmChannels.Any())
+            if (!AlarmChannels.Any())
             {
                 CreateAlarmChannels(alarmLevelParameters.Keys);
             }
