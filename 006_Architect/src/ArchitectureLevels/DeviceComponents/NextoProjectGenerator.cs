@@ -54,9 +54,15 @@ namespace Architect.ArchitectureLevels.DeviceComponents
             {
                 // Compatible only when the integration library next to the tool has the same file
                 // version as the copy next to this application.
-                var nextoNetVersion = FileVersionInfo.GetVersionInfo(Path.Combine(Path.GetDirectoryName(InstalledPath), IntegrationLibraryName));
+                var nextoNetPath = Path.Combine(Path.GetDirectoryName(InstalledPath), IntegrationLibraryName);
+                if (!File.Exists(nextoNetPath))
+                {
+                    return false;
+                }
+
+                var nextoNetVersion = FileVersionInfo.GetVersionInfo(nextoNetPath);
                 var nextoArchitectVersion = FileVersionInfo.GetVersionInfo(Path.Combine(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location), IntegrationLibraryName));
-                return nextoArchitectVersion.FileVersion.Equals(nextoNetVersion.FileVersion, StringComparison.OrdinalIgnoreCase);
+                return nextoNetVersion.FileVersion != null && string.Equals(nextoArchitectVersion.FileVersion, nextoNetVersion.FileVersion, StringComparison.OrdinalIgnoreCase);
             }
         }
 
@@ -257,8 +263,7 @@ namespace Architect.ArchitectureLevels.DeviceComponents
 
                     ValidateResult(process.ExitCode);
 
-                    // Not reached when validation or the copy throws; the catch below then only
-                    // logs.
+                    // Not reached when validation or the copy throws; the catch below then logs.
                     Device.Project.DeleteIntegrationFiles();
                 }
             }
@@ -269,6 +274,8 @@ namespace Architect.ArchitectureLevels.DeviceComponents
                 {
                     Device.Project.ErrorOnLastCreateAttempt = true;
                 }
+
+                UnlockDevice();
 
                 LogManager.Instance.AddLog(e, "UpdateProject");
             }
