@@ -637,28 +637,27 @@ namespace Architect.ArchitectureLevels
                     // The dialog's Yes button is reported as OK.
                     if (result == MessageBoxResult.OK)
                     {
-                        // Picks the first rack with strictly more slots than the new total needs.
-                        // Example: 13 slots needed skips a 12-slot rack and a 13-slot rack.
+                        // Picks the first rack with at least as many slots as the new total needs.
+                        // Example: 13 slots needed skips a 12-slot rack and takes a 13-slot rack.
                         foreach (RackType rackType in CommonRackInfo.RackTypeList())
                         {
                             // We can iterate through this list since it contains RackInfo in increasing order of slots available.
-                            if (CommonRackInfo.GetSlots(rackType) > tempUsedSlots)
+                            if (CommonRackInfo.GetSlots(rackType) >= tempUsedSlots)
                             {
                                 string errorMessage = string.Empty;
                                 if (this.TryUpdateRackType(rackType, out errorMessage)) 
                                 {
-                                    break;
+                                    return true;
                                 }
 
                                 string title = string.Format(CultureInfo.CurrentCulture, ArchitectApplication.Instance.ApplicationName);
                                 CustomMessageBox.Show(errorMessage, title, MessageBoxImage.Hand);
-                                break;
+                                return false;
                             }
                         }
 
-                        // Returns true once the user has accepted, whether or not the rack change
-                        // succeeded.
-                        return true;
+                        // Returns true only when the rack change succeeded.
+                        return false;
                     }
                 }
                 else if (this.AvailableSlots < module.NumberOfSlots && !this.CanRackSizeIncrease)
@@ -810,9 +809,9 @@ namespace Architect.ArchitectureLevels
         {
             string error = string.Empty;
 
-            // -1 in any limit means no restriction. The I/O limit is checked for every module, not
-            // just I/O modules.
-            if ((this.MaxNumberOfIOs != -1) && (this.IOModules.Count >= this.MaxNumberOfIOs))
+            // -1 in any limit means no restriction. The I/O limit is not checked for Ethernet or
+            // Profibus master modules.
+            if ((this.MaxNumberOfIOs != -1) && !DeviceHelper.IsNextoEthernet(module) && !DeviceHelper.IsNextoDPMaster(module) && (this.IOModules.Count >= this.MaxNumberOfIOs))
             {
                 error = string.Format(CultureInfo.CurrentCulture, Architect.Properties.Resources.Verification_MaximumNumberIOs, this.MaxNumberOfIOs);
             }
