@@ -71,7 +71,7 @@ namespace Architect.BaseObjects.Library
         {
             if (Interfaces != null && additionalInterfaces != null)
             {
-                (Interfaces as List<HardwareInterface>).AddRange(additionalInterfaces);
+                (Interfaces as List<HardwareInterface>)?.AddRange(additionalInterfaces);
             }
         }
 
