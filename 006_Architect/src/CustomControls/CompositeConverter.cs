@@ -26,12 +26,12 @@ namespace Architect.CustomControls
         }
 
         /// <summary>
-        /// Runs the converters in the same list order as Convert.
+        /// Runs the converters in the reverse of the list order used by Convert.
         /// </summary>
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            foreach (var converter in Converters)
-                value = converter.ConvertBack(value, targetType, parameter, culture);
+            for (int i = Converters.Count - 1; i >= 0; i--)
+                value = Converters[i].ConvertBack(value, targetType, parameter, culture);
 
             return value;
         }
