@@ -187,6 +187,13 @@ namespace Architect.CustomControls
                 // The forced close runs on the calling background thread, not on the UI thread.
                 windowCallback.CloseRequest(forceClose: true);
             }
+            else
+            {
+                // Declined forced close: CloseWindow will not run, so lock and indicator are
+                // released here.
+                LongOperation.Instance.Update(false, LongOperationWaiter.CloseDtmUiGuid, string.Empty, 0);
+                FdtFrame.UnlockOperations();
+            }
         }
     }
 }
