@@ -54,16 +54,19 @@ namespace Architect.CustomControls
         {
             if (selectedItem == null) return;
 
-            foreach (TableSources.TagManagement.Item item in NetworkItems.Items)
+            // Reads the grid rows and sets the grid selection on the UI thread, since the
+            // property-changed event may come from another thread.
+            AsyncProvider.RunInUIThread(() =>
             {
-                if (!selectedItem.Equals(item.NetworkItem)) continue;
+                foreach (TableSources.TagManagement.Item item in NetworkItems.Items)
+                {
+                    if (!selectedItem.Equals(item.NetworkItem)) continue;
 
-                // Sets the grid selection on the UI thread, since the property-changed event may
-                // come from another thread.
-                AsyncProvider.RunInUIThread(() => { NetworkItems.SelectedItem = item; });
+                    NetworkItems.SelectedItem = item;
 
-                break;
-            }
+                    break;
+                }
+            });
         }
 
         private void NetworkTopology_PropertyChanged(object sender, PropertyChangedEventArgs e)
