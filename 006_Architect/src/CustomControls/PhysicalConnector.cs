@@ -15,9 +15,10 @@ namespace Architect.CustomControls
     /// </summary>
     public partial class PhysicalConnector : UserControl, INotifyPropertyChanged
     {
-        public static readonly DependencyProperty LinkingPointProperty = DependencyProperty.Register("LinkingPoint", typeof(LinkingPoint), typeof(PhysicalConnector), new PropertyMetadata(new LinkingPoint()));
+        public static readonly DependencyProperty LinkingPointProperty = DependencyProperty.Register("LinkingPoint", typeof(LinkingPoint), typeof(PhysicalConnector), new PropertyMetadata(null));
         public PhysicalConnector()
         {
+            this.SetCurrentValue(LinkingPointProperty, new LinkingPoint());
             this.InitializeComponent();
         }
         public event PropertyChangedEventHandler PropertyChanged;
