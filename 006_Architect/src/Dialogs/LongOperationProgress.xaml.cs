@@ -29,6 +29,7 @@ namespace Architect.Dialogs
 			// The dialog closes itself when the long operation completes, as well as when the user
 			// presses the action button.
 			LongOperation.Instance.Completed += this.LongOperation_Completed;
+			this.Closed += (sender, e) => LongOperation.Instance.Completed -= this.LongOperation_Completed;
 		}
 
 		#endregion Constructors
