@@ -122,14 +122,15 @@ namespace Architect.FrameworkExtensions.Objects
         }
 
         /// <summary>
-        /// Subscribes on every value change, so setting the property more than once attaches the
-        /// handler again and DragMove runs once per subscription.
+        /// Subscribes on every value change, removing any earlier subscription first, so DragMove
+        /// runs once per press.
         /// </summary>
         private static void OnLeftMouseButtonDragChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
             var element = sender as UIElement;
             if (element != null)
             {
+                element.MouseLeftButtonDown -= ButtonDown;
                 element.MouseLeftButtonDown += ButtonDown;
             }
         }
