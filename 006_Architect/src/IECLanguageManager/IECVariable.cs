@@ -214,7 +214,10 @@ namespace Architect.IECLanguageManager
 					currentIECAddresses[this.MemoryAllocationType] += IECVariableHelper.Word;
 					break;
 
-				// LINT advances the counter by two Word steps, four bytes.
+				// DINT, DWORD, REAL and LINT advance the counter by two Word steps, four bytes.
+				case IECDataType.DINT:
+				case IECDataType.DWORD:
+				case IECDataType.REAL:
 				case IECDataType.LINT:
 					currentIECAddresses[this.MemoryAllocationType] += IECVariableHelper.Word;
 					currentIECAddresses[this.MemoryAllocationType] += IECVariableHelper.Word;
