@@ -28,14 +28,22 @@ namespace Architect
             {
                 Task.Run(() =>
                 {
-                    var runningOperation = RunningOperations.FirstOrDefault();
+                    var runningOperation = FirstRunningOperation();
 
                     while (runningOperation != Guid.Empty && !runningOperation.Equals(nextOperation))
                     {
                         Thread.Sleep(1);
-                        runningOperation = RunningOperations.FirstOrDefault();
+                        runningOperation = FirstRunningOperation();
                     }
                 }).Wait();
+            }
+        }
+
+        private static Guid FirstRunningOperation()
+        {
+            lock (RunningOperations)
+            {
+                return RunningOperations.FirstOrDefault();
             }
         }
 
@@ -46,15 +54,18 @@ namespace Architect
                 return;
             }
 
-            if (isRunning && !RunningOperations.Contains(operationId))
+            lock (RunningOperations)
             {
-                RunningOperations.Add(operationId);
-                return;
-            }
+                if (isRunning && !RunningOperations.Contains(operationId))
+                {
+                    RunningOperations.Add(operationId);
+                    return;
+                }
 
-            if (!isRunning && RunningOperations.Contains(operationId))
-            {
-                RunningOperations.Remove(operationId);
+                if (!isRunning && RunningOperations.Contains(operationId))
+                {
+                    RunningOperations.Remove(operationId);
+                }
             }
         }
     }
