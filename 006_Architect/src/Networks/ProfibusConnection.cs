@@ -300,7 +300,7 @@ namespace Architect.Networks {
                 if (this.ParentDevice is Remote remote) {
                     if (remote.ProfibusSlaves != null) {
                         foreach (ProfibusConnection profibusConnection in remote.ProfibusSlaves) {
-                            if (profibusConnection.ParentModuleId.Equals(this.ParentModule.RedundancyModuleId)) {
+                            if (profibusConnection.ParentModuleId.Equals(this.ParentModule.RedundancyModuleId) && !string.Equals(profibusConnection.slaveAddress, slaveAddress)) {
                                 profibusConnection.SlaveAddress = slaveAddress;
                             }
                         }
