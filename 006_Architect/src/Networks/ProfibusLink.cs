@@ -46,11 +46,13 @@ namespace Architect.Networks {
                     // even on locked devices.
                     if (!ArchitectApplication.Instance.IsLoadingProject) {
                         // Check that one of the devices is not locked
-                        if (this.MasterConnection.ParentDevice.IsLocked || this.SlaveConnection.ParentDevice.IsLocked) {
+                        if (this.MasterConnection.ParentDevice.IsLocked || (this.SlaveConnection != null && this.SlaveConnection.ParentDevice.IsLocked)) {
                             CustomMessageBox.Show(string.Format(CultureInfo.CurrentCulture, Resources.ProtocolLink_ConnectionCannotBeEstablished), ArchitectApplication.Instance.ApplicationName, MessageBoxImage.Warning);
                             // On refusal the slave is told to re-read its selected index, so its
                             // selector shows the unchanged state again.
-                            this.SlaveConnection.NotifySelectedNetworkUpdated();
+                            if (this.SlaveConnection != null) {
+                                this.SlaveConnection.NotifySelectedNetworkUpdated();
+                            }
                             return;
                         }
                     }
@@ -76,7 +78,9 @@ namespace Architect.Networks {
                     }
 
                     if (ArchitectApplication.Instance.ActiveProject.ArchitectureLevelsSegment.HasDeviceSelected) {
-                        this.slaveConnection.ParentDevice.SetChanges();
+                        if (this.slaveConnection != null) {
+                            this.slaveConnection.ParentDevice.SetChanges();
+                        }
                         this.masterConnection.ParentDevice.SetChanges();
                     }
                 }
