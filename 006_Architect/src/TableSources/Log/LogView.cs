@@ -62,6 +62,7 @@ namespace Architect.TableSources.Log
 
 		public void ResetView()
 		{
+			StopUpdate();
 			Tab.Reset();
 			StartUpdate();
 		}
