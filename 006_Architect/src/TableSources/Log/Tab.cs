@@ -118,11 +118,15 @@ namespace Architect.TableSources.Log
             // Keeps only the newest MaxRows entries. For example, with 350 pending entries 150 are
             // skipped and 200 remain. With fewer than 200 the skip count is negative, so every
             // entry is kept.
-            var entriesToConvert = this.UnprocessedEntries.Skip(this.UnprocessedEntries.Count - MaxRows).ToList();
-            var entriesToProcess = new List<LogEntry>(entriesToConvert);
-            // Cleared before the UI callback runs, so entries added meanwhile are left for the
-            // next call.
-            this.UnprocessedEntries.Clear();
+            List<LogEntry> entriesToProcess;
+            lock (this.UnprocessedEntries)
+            {
+                var entriesToConvert = this.UnprocessedEntries.Skip(this.UnprocessedEntries.Count - MaxRows).ToList();
+                entriesToProcess = new List<LogEntry>(entriesToConvert);
+                // Cleared before the UI callback runs, so entries added meanwhile are left for the
+                // next call.
+                this.UnprocessedEntries.Clear();
+            }
 
             AsyncProvider.RunInUIThread(() =>
             {
@@ -155,9 +159,12 @@ namespace Architect.TableSources.Log
             this.ClearRows();
             var filteredQueue = LogManager.Instance.GetFilteredQueue(MaxRows, this.Filters.ToList(), this.SearchText);
             // Enumerates a copy of the returned queue.
-            foreach (LogEntry logEntry in filteredQueue.ToList())
+            lock (this.UnprocessedEntries)
             {
-                this.UnprocessedEntries.Add(logEntry);
+                foreach (LogEntry logEntry in filteredQueue.ToList())
+                {
+                    this.UnprocessedEntries.Add(logEntry);
+                }
             }
         }
 
@@ -166,9 +173,13 @@ namespace Architect.TableSources.Log
         /// </summary>
         private void ClearRows()
         {
-            AsyncProvider.RunInUIThread(() =>
+            lock (this.UnprocessedEntries)
             {
                 this.UnprocessedEntries.Clear();
+            }
+
+            AsyncProvider.RunInUIThread(() =>
+            {
                 this.Rows.Clear();
             });
         }
@@ -219,13 +230,16 @@ namespace Architect.TableSources.Log
                 // Adds at most one filter per severity identifier.
                 if (!this.Filters.Any(filter => filter.Equals(entry.SeverityIdentifier)))
                 {
-                    // Each new filter is added on the UI thread. The Any check above can run again
-                    // before that add has happened, so the same severity may be checked twice.
+                    // Each new filter is added on the UI thread, where the check is repeated, so a
+                    // severity gets one filter even when the check above runs again before the add.
                     AsyncProvider.RunInUIThread(() =>
                     {
                         // New filters start disabled, so discovering a severity never hides any
                         // rows.
-                        this.Filters.Add(new Filter(entry.SeverityIdentifier, entry.SeverityName, false));
+                        if (!this.Filters.Any(filter => filter.Equals(entry.SeverityIdentifier)))
+                        {
+                            this.Filters.Add(new Filter(entry.SeverityIdentifier, entry.SeverityName, false));
+                        }
                     });
                 }
             }
@@ -287,7 +301,10 @@ namespace Architect.TableSources.Log
             if (this.IsEntryToAdd(entry))
             {
                 // Only queued here. It appears in the grid when ProcessRows is next called.
-                this.UnprocessedEntries.Add(entry);
+                lock (this.UnprocessedEntries)
+                {
+                    this.UnprocessedEntries.Add(entry);
+                }
             }
         }
 
