@@ -215,17 +215,17 @@ namespace Architect.TableSources.Profibus
         {
             get
             {
-                if (!DeviceHelper.IsIOModule(this.RemoteModule) || this.RemoteModule.InputBitsQuantity < 0)
+                if (!DeviceHelper.IsIOModule(this.RemoteModule) || this.RemoteModule.InputBitsQuantity <= 0)
                 {
                     return string.Empty;
                 }
 
                 // The range covers whole bytes from bit 0 to bit 7. With 16 bits starting at byte
-                // 4, the range runs from byte 4 bit 0 to byte 5 bit 7. With fewer than 8 bits, the
-                // end byte comes before the start byte.
+                // 4, the range runs from byte 4 bit 0 to byte 5 bit 7. A partly used last byte is
+                // included in full.
                 return IECAddress.FormatRange(
                     new IECAddress(IECMemorySectionType.I, this.InitialIXDataVariable.Value, 0),
-                    new IECAddress(IECMemorySectionType.I, this.InitialIXDataVariable.Value + (this.RemoteModule.InputBitsQuantity / 8) - 1, 7),
+                    new IECAddress(IECMemorySectionType.I, this.InitialIXDataVariable.Value + ((this.RemoteModule.InputBitsQuantity + 7) / 8) - 1, 7),
                     IECDataType.BOOL);
             }
         }
@@ -254,14 +254,14 @@ namespace Architect.TableSources.Profibus
         {
             get
             {
-                if (!DeviceHelper.IsIOModule(this.RemoteModule) || this.RemoteModule.OutputBitsQuantity < 0)
+                if (!DeviceHelper.IsIOModule(this.RemoteModule) || this.RemoteModule.OutputBitsQuantity <= 0)
                 {
                     return string.Empty;
                 }
 
                 return IECAddress.FormatRange(
                     new IECAddress(IECMemorySectionType.Q, this.InitialQXDataVariable.Value, 0),
-                    new IECAddress(IECMemorySectionType.Q, this.InitialQXDataVariable.Value + (this.RemoteModule.OutputBitsQuantity / 8) - 1, 7),
+                    new IECAddress(IECMemorySectionType.Q, this.InitialQXDataVariable.Value + ((this.RemoteModule.OutputBitsQuantity + 7) / 8) - 1, 7),
                     IECDataType.BOOL);
             }
         }
@@ -407,11 +407,10 @@ namespace Architect.TableSources.Profibus
             this.AlarmsEndByte = Convert.ToInt32(Math.Truncate((this.AlarmsRelativeEndAddress / (decimal)8)));
             this.LastIX = this.InputsStartByte;
             // Word inputs follow the bit inputs of the same module, measured in whole bytes. With
-            // 12 input bits, 12 / 8 = 1 byte is reserved, so the last 4 bits share no separate
-            // byte.
-            this.LastIW = this.LastIX + (this.IXChannelsQuantity / 8);
+            // 12 input bits, 2 bytes are reserved, the second one holding the last 4 bits.
+            this.LastIW = this.LastIX + ((this.IXChannelsQuantity + 7) / 8);
             this.LastQX = this.OutputsStartByte;
-            this.LastQW = this.LastQX + (this.QXChannelsQuantity / 8);
+            this.LastQW = this.LastQX + ((this.QXChannelsQuantity + 7) / 8);
             this.InitialQBRawDiagnosticsVariable = this.DiagnosticStartByte;
         }
 
@@ -423,8 +422,8 @@ namespace Architect.TableSources.Profibus
         {
             // The alarms continue right after the previous row's last bit. If the previous row
             // ends at relative bit 4, this row starts at bit 5, which is byte 0, bit 5. When the
-            // previous row has no alarm list, its end address is -1 and this row restarts at 0.
-            this.AlarmsAccumulatedBits = previousObject.AlarmsRelativeEndAddress + 1;
+            // previous row has no alarm list, this row starts where the previous row started.
+            this.AlarmsAccumulatedBits = previousObject.AlarmTagsQuantity >= 0 ? previousObject.AlarmsRelativeEndAddress + 1 : previousObject.AlarmsAccumulatedBits;
             this.AlarmsStartBit = this.AlarmsAccumulatedBits % 8;
             this.AlarmsStartByte = Convert.ToInt32(Math.Truncate((this.AlarmsAccumulatedBits / (decimal)8)));
             this.AlarmsEndBit = this.AlarmsRelativeEndAddress % 8;
@@ -432,9 +431,9 @@ namespace Architect.TableSources.Profibus
             // Bit inputs start after the previous row's word inputs, at 2 bytes per word. For
             // example, LastIW 10 plus 3 words gives byte 16.
             this.LastIX = previousObject.LastIW + (previousObject.IWChannelsQuantity * 2);
-            this.LastIW = this.LastIX + (this.IXChannelsQuantity / 8);
+            this.LastIW = this.LastIX + ((this.IXChannelsQuantity + 7) / 8);
             this.LastQX = previousObject.LastQW + (previousObject.QWChannelsQuantity * 2);
-            this.LastQW = this.LastQX + (this.QXChannelsQuantity / 8);
+            this.LastQW = this.LastQX + ((this.QXChannelsQuantity + 7) / 8);
             // The diagnostic offset advances only by a positive size, so a module without
             // diagnostics takes no space. This throws if the previous row has no RemoteModule.
             this.InitialQBRawDiagnosticsVariable = previousObject.RemoteModule.DiagnosticSize > 0 ? (previousObject.InitialQBRawDiagnosticsVariable + previousObject.RemoteModule.DiagnosticSize) : previousObject.InitialQBRawDiagnosticsVariable;
