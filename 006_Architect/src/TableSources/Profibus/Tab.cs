@@ -153,6 +153,11 @@ namespace Architect.TableSources.Profibus
             if (newIndex == 0)
             {
                 this.sourceRows[0].InitializeFirstItemValues();
+
+                for (int i = 1; i < this.sourceRows.Count; i++)
+                {
+                    this.sourceRows[i].UpdateItemValues(this.sourceRows[i - 1]);
+                }
             }
             else
             {
