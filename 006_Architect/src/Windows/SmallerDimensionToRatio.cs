@@ -29,12 +29,12 @@ namespace Architect.Windows
 
     public object[] ConvertBack(object value, Type[] targetTypes, object parameter, System.Globalization.CultureInfo culture)
     {
-      // Both outputs receive the same value, computed as parameter divided by the bound value; a
-      // zero value throws DivideByZeroException.
+      // Both outputs receive the same value, computed as the bound value divided by the parameter; a
+      // zero parameter throws DivideByZeroException.
       decimal val = System.Convert.ToDecimal(value, System.Globalization.CultureInfo.InvariantCulture);
       decimal ratio = System.Convert.ToDecimal(parameter, System.Globalization.CultureInfo.InvariantCulture);
 
-      return new object[2] { System.Convert.ToDouble((ratio / val), System.Globalization.CultureInfo.InvariantCulture), System.Convert.ToDouble((ratio / val), System.Globalization.CultureInfo.InvariantCulture) };
+      return new object[2] { System.Convert.ToDouble((val / ratio), System.Globalization.CultureInfo.InvariantCulture), System.Convert.ToDouble((val / ratio), System.Globalization.CultureInfo.InvariantCulture) };
     }
   }
 }
