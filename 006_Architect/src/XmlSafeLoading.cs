@@ -18,6 +18,8 @@ namespace Architect
             settings.DtdProcessing = DtdProcessing.Prohibit;
             settings.XmlResolver = null;
 
+            settings.CloseInput = true;
+
             TextReader txtReader = new StreamReader(filePath);
             XmlReader xmlReader = XmlReader.Create(txtReader, settings);
 
