@@ -162,11 +162,11 @@ namespace Architect.ZENRIMEX
                 // channels; other alarm types get no such array.
                 if (analogInputsChannelAlarmType == AnalogInputsChannelAlarmType.Regulatory)
                 {
-                    // Packs one bit per channel into BYTE elements indexed 0 to allocatedChannels
-                    // / 8 - 1, so 32 channels give bytes 0..3. Integer division drops any
-                    // remainder, so a channel count that is not a multiple of 8 leaves the last
-                    // channels without a bit, and fewer than 8 channels give an upper bound of -1.
-                    aux.Add(new IECVariable(CodeBuilder.GetSpecialVariableName(AICalibrationAuxiliaryVariableName, analogInputsChannelAlarmType), IECDataType.BYTE, 0, allocatedChannels / 8 - 1));
+                    // Packs one bit per channel into BYTE elements indexed 0 to (allocatedChannels
+                    // + 7) / 8 - 1, so 32 channels give bytes 0..3. The count is rounded up, so a
+                    // channel count that is not a multiple of 8 still gives the last channels a
+                    // bit in a final partial byte.
+                    aux.Add(new IECVariable(CodeBuilder.GetSpecialVariableName(AICalibrationAuxiliaryVariableName, analogInputsChannelAlarmType), IECDataType.BYTE, 0, (allocatedChannels + 7) / 8 - 1));
                 }
 
                 if (useMaintenanceOperationOverrides)
