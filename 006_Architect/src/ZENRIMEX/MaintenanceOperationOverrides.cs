@@ -187,16 +187,16 @@ namespace Architect.ZENRIMEX
         /// <param name="channelType">Type of channel for which parameters will be fetched.</param>
         public static IEnumerable<ParameterType> GetChannelParameters(IOChannelType channelType)
         {
-            // Only the OperationalBypassMaximumTime parameter is ever added. Analog input alarms
-            // get none, even though they have a TBO variable and a maximum-time table.
+            // Only the OperationalBypassMaximumTime parameter is ever added. An analog input holds
+            // it for its alarm channels, which read it from their parent channel.
             var parameters = new List<ParameterType>();
 
             // Initialize based on channel type.
 
             if (channelType == IOChannelType.AnalogInput || channelType == IOChannelType.DigitalInput)
             {
-                // Analog inputs receive this parameter, but GetDefaultGlobalVariables declares no
-                // maximum-time table for them; only digital inputs and alarms get TCBYO arrays.
+                // The digital inputs' and the alarms' TCBYO maximum-time tables are filled from
+                // this parameter; analog inputs have no such table of their own.
                 parameters.Add(ParameterType.OperationalBypassMaximumTime);
             }
 
@@ -211,9 +211,9 @@ namespace Architect.ZENRIMEX
         /// <param name="allocatedChannels">Number of allocated channels for this type/block.</param>
         public static IEnumerable<IECVariable> GetDefaultGlobalVariables(IOChannelType channelType, int allocatedChannels)
         {
-            // The bit tables pack eight channels per BYTE, so arrayEnd is allocatedChannels / 8 -
-            // 1, for example 16 channels give [0..1]. The division truncates, so 12 channels also
-            // give [0..0] and channels 8 to 11 have no byte; 0 to 7 channels give an end of -1.
+            // The bit tables pack eight channels per BYTE, so arrayEnd is (allocatedChannels + 7) /
+            // 8 - 1, for example 16 channels give [0..1]. The division rounds up, so 12 channels
+            // also give [0..1] and 1 to 7 channels give [0..0].
             // The TCBYO table holds one UINT per channel, so 16 channels give [0..15].
             var defaultVariables = new List<IECVariable>();
 
@@ -227,7 +227,7 @@ namespace Architect.ZENRIMEX
                     DISealingAB2AuxiliaryVariableName,
                     IECDataType.BYTE,
                     arrayBegin: 0,
-                    arrayEnd: (allocatedChannels / 8) - 1,
+                    arrayEnd: ((allocatedChannels + 7) / 8) - 1,
                     comment: Properties.ZENRIMEX.DIVariableComment_AuxSealingAB2));
 
                 // Variable to store the maintenance override status of digital inputs. 
@@ -237,7 +237,7 @@ namespace Architect.ZENRIMEX
                     DIPreviousMaintenanceBypassVariableName,
                     IECDataType.BYTE,
                     arrayBegin: 0, 
-                    arrayEnd: (allocatedChannels / 8) - 1,
+                    arrayEnd: ((allocatedChannels + 7) / 8) - 1,
                     comment: Properties.ZENRIMEX.DIVariableComment_PreviousBYM));
 
                 // Variable to store the operation override status of digital inputs. 
@@ -247,7 +247,7 @@ namespace Architect.ZENRIMEX
                     DIPreviousOperationBypassVariableName,
                     IECDataType.BYTE,
                     arrayBegin: 0, 
-                    arrayEnd: (allocatedChannels / 8) - 1,
+                    arrayEnd: ((allocatedChannels + 7) / 8) - 1,
                     comment: Properties.ZENRIMEX.DIVariableComment_PreviousBYO));
 
                 // Variable that has the maximum time of operational bypass ALL digital inputs has.
@@ -272,7 +272,7 @@ namespace Architect.ZENRIMEX
                     AIPreviousOMVVariableName,
                     IECDataType.BYTE,
                     arrayBegin: 0,
-                    arrayEnd: (allocatedChannels / 8) - 1,
+                    arrayEnd: ((allocatedChannels + 7) / 8) - 1,
                     comment: string.Empty));
 
                 // The OMV table has an empty comment, unlike the resource-backed comments the
@@ -287,7 +287,7 @@ namespace Architect.ZENRIMEX
                     AIASealingAB2AuxiliaryVariableName,
                     IECDataType.BYTE,
                     arrayBegin: 0,
-                    arrayEnd: (allocatedChannels / 8) - 1,
+                    arrayEnd: ((allocatedChannels + 7) / 8) - 1,
                     comment: Properties.ZENRIMEX.AIAVariableComment_AuxSealingAB2));
 
                 // Variable to store the maintenance override status of analog inputs alarms. 
@@ -297,7 +297,7 @@ namespace Architect.ZENRIMEX
                     AIAPreviousMaintenanceBypassVariableName,
                     IECDataType.BYTE,
                     arrayBegin: 0,
-                    arrayEnd: (allocatedChannels / 8) - 1,
+                    arrayEnd: ((allocatedChannels + 7) / 8) - 1,
                     comment: Properties.ZENRIMEX.AIAVariableComment_PreviousBYM));
 
                 // Variable to store the operation override status of analog inputs alarms. 
@@ -307,7 +307,7 @@ namespace Architect.ZENRIMEX
                     AIAPreviousOperationBypassVariableName,
                     IECDataType.BYTE,
                     arrayBegin: 0,
-                    arrayEnd: (allocatedChannels / 8) - 1,
+                    arrayEnd: ((allocatedChannels + 7) / 8) - 1,
                     comment: Properties.ZENRIMEX.AIAVariableComment_PreviousBYO));
 
                 // Variable that has the maximum time of operational bypass ALL analog inputs alarms has.
