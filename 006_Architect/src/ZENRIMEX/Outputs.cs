@@ -90,9 +90,8 @@ namespace Architect.ZENRIMEX
         /// <param name="allocatedChannels">Number of allocated channels for this type/block.</param>
         public static IEnumerable<IECVariable> GetDefaultGlobalVariables(IOChannelType channelType, int allocatedChannels)
         {
-            // Both tables use allocatedChannels / 8 - 1 bytes, so 16 outputs give [0..1]. Counts
-            // that are not multiples of 8 lose their last partial byte, and fewer than 8 channels
-            // give an end of -1.
+            // Both tables end at (allocatedChannels + 7) / 8 - 1, so 16 outputs give [0..1]. Counts
+            // that are not multiples of 8 get one more byte for their last partial byte.
             var defaultVariables = new List<IECVariable>();
 
             // Initialize based on channel type.
@@ -106,7 +105,7 @@ namespace Architect.ZENRIMEX
                     DOPreviousOverrideZeroVariableName, 
                     IECDataType.BYTE, 
                     arrayBegin: 0, 
-                    arrayEnd: (allocatedChannels / 8) - 1, 
+                    arrayEnd: ((allocatedChannels + 7) / 8) - 1, 
                     comment: string.Empty));
 
                 // Variable to store the override 1 status of digital outputs. 
@@ -116,7 +115,7 @@ namespace Architect.ZENRIMEX
                     DOPreviousOverrideOneVariableName,
                     IECDataType.BYTE, 
                     arrayBegin: 0, 
-                    arrayEnd: (allocatedChannels / 8) - 1, 
+                    arrayEnd: ((allocatedChannels + 7) / 8) - 1, 
                     comment: string.Empty));
 
                 // This early return and the final one give the same result; only digital outputs
