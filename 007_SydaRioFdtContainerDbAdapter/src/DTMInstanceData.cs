@@ -127,6 +127,12 @@ namespace SydaRio.FdtContainer.DbAdapter
                         DbAdapterResource.RemoveDtmInstanceDataRecordExceptionDtmInstanceRecordDoesNotExist);
                 }
 
+                if (!IsLocked)
+                {
+                    throw new DataRecordNotLockedException(
+                        DbAdapterResource.DataRecordNotLockedExceptionCouldNotRemoveDtmInstanceData);
+                }
+
                 IDBRecord2 record = _dtmInstanceDataRecords[key] as IDBRecord2;
 
                 // A record that is itself locked must not be removed; records that are not
