@@ -225,8 +225,11 @@ namespace SydaRio.FdtContainer.DbAdapter.Database
             }
             finally
             {
-                _binaryDataCache = null;
-                _xmlDataCache = null;
+                lock (_dbLock)
+                {
+                    _binaryDataCache = null;
+                    _xmlDataCache = null;
+                }
             }
         }
 
@@ -251,8 +254,11 @@ namespace SydaRio.FdtContainer.DbAdapter.Database
             {
                 // The caches are dropped, so the lazy readers that InternalLoadDataForSaveAs
                 // triggers read from the database.
-                _binaryDataCache = null;
-                _xmlDataCache = null;
+                lock (_dbLock)
+                {
+                    _binaryDataCache = null;
+                    _xmlDataCache = null;
+                }
             }
         }
 
