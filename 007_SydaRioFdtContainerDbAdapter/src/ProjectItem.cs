@@ -430,7 +430,7 @@ namespace SydaRio.FdtContainer.DbAdapter
                     throw new InvalidOperationException("Dispose a not created record");
                 case States.MemoryOnly:
                     // Close a project in memory, need to clear its data-manager from record
-                    _records[0].DetachUser();
+                    record.DetachUser();
                     break;
                 case States.DbOnly:
                     throw new InvalidOperationException("Dispose a not loaded record");
@@ -480,9 +480,9 @@ namespace SydaRio.FdtContainer.DbAdapter
         {
             lock (_recordsLock)
             {
-                // The filter keeps records whose mode is at least AccessModeRead, so read and
-                // write records both qualify; more than one is treated as an error.
-                var records = _records.Where(r => r.AccessMode >= DataAccessModeEnum.AccessModeRead).ToList();
+                // The filter keeps write records and userless temporary save-as records; more than
+                // one is treated as an error.
+                var records = _records.Where(r => r.AccessMode == DataAccessModeEnum.AccessModeWrite || r.User == null).ToList();
                 switch (records.Count)
                 {
                     case 0:
