@@ -138,7 +138,7 @@ namespace DataManagement.FdtData
             }
 
             // The removed block is kept until the next Save, which deletes its server row.
-            DataBlocksToRemove.Add(key, dataBlocks[key]);
+            DataBlocksToRemove[key] = dataBlocks[key];
             dataBlocks.Remove(key);
 
             TriggerDataChangedEvent();

@@ -116,9 +116,9 @@ namespace DataManagement.FdtData
                 throw new InvalidLockStateException("The topology node was not unlocked before starting the operation");
             }
 
-            // Adding to the removal list first means a repeated removal of the same id before a
-            // save throws here.
-            this.NodesToRemove.Add(id, record);
+            // The node is parked for server deletion before it leaves the live set; removing the
+            // same id again before a save replaces the parked entry for that id.
+            this.NodesToRemove[id] = record;
             _ = this.nodes.Remove(id);
         }
 
