@@ -54,14 +54,22 @@ namespace FdtCore
                     .Run(() =>
                     {
                         // FirstOrDefault on an empty list gives Guid.Empty, which ends the loop.
-                        Guid operation = RunningOperations.FirstOrDefault();
+                        Guid operation = FirstRunningOperation();
                         while (operation != Guid.Empty && !operation.Equals(nextOperation))
                         {
                             // Polls about once per millisecond until the head of the list changes.
                             Thread.Sleep(1);
-                            operation = RunningOperations.FirstOrDefault();
+                            operation = FirstRunningOperation();
                         }
                     }).Wait();
+            }
+        }
+
+        private static Guid FirstRunningOperation()
+        {
+            lock (RunningOperations)
+            {
+                return RunningOperations.FirstOrDefault();
             }
         }
 
@@ -76,8 +84,7 @@ namespace FdtCore
                 Task
                     .Run(() =>
                     {
-                        while (RunningOperations.Any() &&
-                               RunningOperations.Contains(runningOperation))
+                        while (IsRunning(runningOperation))
                         {
                             Thread.Sleep(1);
                         }
@@ -96,13 +103,24 @@ namespace FdtCore
                 return;
             }
 
-            if (isRunning && !RunningOperations.Contains(operationId))
+            lock (RunningOperations)
             {
-                RunningOperations.Add(operationId);
+                if (isRunning && !RunningOperations.Contains(operationId))
+                {
+                    RunningOperations.Add(operationId);
+                }
+                else if (!isRunning && RunningOperations.Contains(operationId))
+                {
+                    RunningOperations.Remove(operationId);
+                }
             }
-            else if (!isRunning && RunningOperations.Contains(operationId))
+        }
+
+        private static bool IsRunning(Guid operationId)
+        {
+            lock (RunningOperations)
             {
-                RunningOperations.Remove(operationId);
+                return RunningOperations.Contains(operationId);
             }
         }
     }
