@@ -15,9 +15,10 @@ namespace Architect.CustomControls
     /// </summary>
     public partial class LogicalConnector : UserControl, INotifyPropertyChanged
     {
-        public static readonly DependencyProperty LinkingPointProperty = DependencyProperty.Register("LinkingPoint", typeof (LinkingPoint), typeof (LogicalConnector), new PropertyMetadata(new LinkingPoint()));
+        public static readonly DependencyProperty LinkingPointProperty = DependencyProperty.Register("LinkingPoint", typeof (LinkingPoint), typeof (LogicalConnector), new PropertyMetadata(null));
         public LogicalConnector()
         {
+            this.SetCurrentValue(LinkingPointProperty, new LinkingPoint());
             this.InitializeComponent();
         }
         public event PropertyChangedEventHandler PropertyChanged;
