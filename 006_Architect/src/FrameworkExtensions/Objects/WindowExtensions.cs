@@ -170,6 +170,7 @@ namespace Architect.FrameworkExtensions.Objects
             var thumb = sender as Thumb;
             if (thumb != null)
             {
+                thumb.DragDelta -= ThumbDragDelta;
                 thumb.DragDelta += ThumbDragDelta;
             }
         }
