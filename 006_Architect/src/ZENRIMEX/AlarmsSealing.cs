@@ -147,8 +147,8 @@ namespace Architect.ZENRIMEX
         /// <param name="analogInputsChannelAlarmType">Alarm type of the Analog Input alarm. Changes variable names.</param>
         public static List<IECVariable> GetDefaultGlobalVariables(IOChannelType channelType, int allocatedChannels, AnalogInputsChannelAlarmType? analogInputsChannelAlarmType = default)
         {
-            // Each table holds allocatedChannels / 8 bytes. For example, 24 channels give [0..2],
-            // while a count that is not a multiple of 8 drops the remaining channels.
+            // Each table holds (allocatedChannels + 7) / 8 bytes. For example, 24 channels give
+            // [0..2], and a count that is not a multiple of 8 gets one more byte for the rest.
             var defaultVariables = new List<IECVariable>();
 
             // Initialize based on channel type.
@@ -161,7 +161,7 @@ namespace Architect.ZENRIMEX
                     DISealingAuxiliaryVariableName, 
                     IECDataType.BYTE, 
                     arrayBegin: 0,
-                    arrayEnd: (allocatedChannels / 8) - 1,
+                    arrayEnd: ((allocatedChannels + 7) / 8) - 1,
                     comment: Properties.ZENRIMEX.DIVariableComment_AuxSealing));
 
                 // Digital inputs use a single sealing table with a resource comment. The other
@@ -176,7 +176,7 @@ namespace Architect.ZENRIMEX
                     CodeBuilder.GetSpecialVariableName(AISealingAuxiliaryVariableName, analogInputsChannelAlarmType.Value), 
                     IECDataType.BYTE,
                     arrayBegin: 0,
-                    arrayEnd: (allocatedChannels / 8) - 1,
+                    arrayEnd: ((allocatedChannels + 7) / 8) - 1,
                     comment: string.Empty));
 
                 return defaultVariables;
@@ -189,7 +189,7 @@ namespace Architect.ZENRIMEX
                     PASealingAuxiliaryVariableName,
                     IECDataType.BYTE,
                     arrayBegin: 0,
-                    arrayEnd: (allocatedChannels / 8) - 1,
+                    arrayEnd: ((allocatedChannels + 7) / 8) - 1,
                     comment: string.Empty));
 
                 return defaultVariables;
@@ -202,7 +202,7 @@ namespace Architect.ZENRIMEX
                     AIASealingAuxiliaryVariableName,
                     IECDataType.BYTE,
                     arrayBegin: 0,
-                    arrayEnd: (allocatedChannels / 8) - 1,
+                    arrayEnd: ((allocatedChannels + 7) / 8) - 1,
                     comment: string.Empty));
 
                 return defaultVariables;
@@ -215,7 +215,7 @@ namespace Architect.ZENRIMEX
                     CASealingAuxiliaryVariableName,
                     IECDataType.BYTE,
                     arrayBegin: 0,
-                    arrayEnd: (allocatedChannels / 8) - 1,
+                    arrayEnd: ((allocatedChannels + 7) / 8) - 1,
                     comment: string.Empty));
 
                 return defaultVariables;
