@@ -181,8 +181,14 @@ namespace DataManagement.FdtData
             {
                 if (DataBlocksToRemove.ContainsKey(dataItem.Key))
                 {
-                    DtmDataDeleteHandler.Remove(dataItem.Id);
-                    DataBlocksToRemove.Remove(dataItem.Key);
+                    if (DtmDataDeleteHandler.Remove(dataItem.Id))
+                    {
+                        DataBlocksToRemove.Remove(dataItem.Key);
+                    }
+                    else
+                    {
+                        success = false;
+                    }
                 }
             }
 
