@@ -119,7 +119,10 @@ namespace Cyrenia.Tests
             fdt = AssertOpens(listed[0], projectId, "Plant.projarch", out IProjectRecord2 project);
 
             // A data block removed after a load is deleted on the server by the next save.
-            project.DTMTable[dtmId.ToString()].InstanceData.RemoveRecord("diagnosis");
+            IDTMInstanceData data = project.DTMTable[dtmId.ToString()].InstanceData;
+            data.Lock(Tester, out _);
+            data.RemoveRecord("diagnosis");
+            data.Unlock();
             fdt.Save(projectId.ToString());
             fdt.Release(projectId.ToString());
             Start(ConnectionStrategy.Server);
