@@ -101,6 +101,20 @@ namespace Cyrenia.Tests
         }
 
         [Fact]
+        public void ARenamedProjectMovesToItsNewNameAlsoWhenTheProjectsFolderBearsTheOldOne()
+        {
+            string projects = Path.Combine(folder.Path, "Plant");
+            ConnectionContext context = Start(ConnectionStrategy.Local, projects: projects);
+            Guid projectId = Guid.NewGuid();
+            Assert.True(Save(context, projectId, "Plant", null));
+
+            Assert.True(Save(context, projectId, "Mill", null, previousName: "Plant"));
+            Assert.Equal(new[] { "Mill.projarch" }, Directory.GetFiles(Path.Combine(projects, "Mill")).Select(Path.GetFileName));
+            Assert.False(Directory.Exists(Path.Combine(projects, "Plant")));
+            Assert.Empty(errors);
+        }
+
+        [Fact]
         public void AProjectIsSavedOnTheServerListedByLastAccessAndOpened()
         {
             ConnectionContext context = Start(ConnectionStrategy.Server);
@@ -127,7 +141,17 @@ namespace Cyrenia.Tests
             fdt.Release(projectId.ToString());
             Start(ConnectionStrategy.Server);
             fdt = CreateFdtAdapter();
-            Assert.Equal(1, fdt.GetProjectRecord(projectId.ToString(), Tester, DataAccessModeEnum.Open, out _).DTMTable[dtmId.ToString()].InstanceData.Count());
+            project = fdt.GetProjectRecord(projectId.ToString(), Tester, DataAccessModeEnum.Open, out _);
+            Assert.Equal(1, project.DTMTable[dtmId.ToString()].InstanceData.Count());
+
+            // A DTM removed, added again and removed again before a save is deleted by that save.
+            project.DTMTable.RemoveDTM(dtmId.ToString());
+            project.DTMTable.Add(dtmId.ToString());
+            project.DTMTable.RemoveDTM(dtmId.ToString());
+            fdt.Save(projectId.ToString());
+            fdt.Release(projectId.ToString());
+            Start(ConnectionStrategy.Server);
+            Assert.Equal(0, CreateFdtAdapter().GetProjectRecord(projectId.ToString(), Tester, DataAccessModeEnum.Open, out _).DTMTable.Count());
             Assert.Empty(errors);
         }
 
@@ -271,9 +295,9 @@ namespace Cyrenia.Tests
         }
 
         /// <summary>As ApplicationConfiguration.Initialize and the start-up connect do.</summary>
-        private ConnectionContext Start(ConnectionStrategy connection, string database = null)
+        private ConnectionContext Start(ConnectionStrategy connection, string database = null, string projects = null)
         {
-            ConnectionContext.Initialize(folder.Path, ".projarch", ".objarch", Address, Port, User, Encrypt(Password), database ?? Database);
+            ConnectionContext.Initialize(projects ?? folder.Path, ".projarch", ".objarch", Address, Port, User, Encrypt(Password), database ?? Database);
             ConnectionContext.GetCurrent().UpdateConnection(connection);
             Connect(connection);
             return ConnectionContext.GetCurrent();
@@ -298,11 +322,11 @@ namespace Cyrenia.Tests
         }
 
         /// <summary>As ConnectionManager.Save does: common data, architecture, FDT data, then the archive.</summary>
-        private bool Save(ConnectionContext context, Guid projectId, string name, IFdtFrameAdapter fdt)
+        private bool Save(ConnectionContext context, Guid projectId, string name, IFdtFrameAdapter fdt, string previousName = null)
         {
             var common = new CommonProjectAdapter();
             common.DataHandlingError += (sender, e) => errors.Add(e);
-            bool saved = common.Save(projectId, context.LatestLocal.GetPathAndName(name + ".projarch"), name + ".projarch", name, name);
+            bool saved = common.Save(projectId, context.LatestLocal.GetPathAndName(name + ".projarch"), name + ".projarch", previousName ?? name, name);
 
             var architecture = new ArchitectureAdapter<Architecture>();
             architecture.DataHandlingError += (sender, e) => errors.Add(e);

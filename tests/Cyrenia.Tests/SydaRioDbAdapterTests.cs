@@ -34,6 +34,8 @@ namespace Cyrenia.Tests
             Assert.NotNull(second);
             Assert.Null(projects.OpenProject("Plant", Carl, DataAccessModeEnum.AccessModeWrite, out competitors));
             Assert.Equal(new[] { Anna, Ben }, competitors);
+            projects.SaveProjects();
+            Assert.Empty(store.Saved);
 
             first.Dispose();
             second.Dispose();
