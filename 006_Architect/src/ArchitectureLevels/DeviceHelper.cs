@@ -29,7 +29,7 @@ namespace Architect.ArchitectureLevels
             }
             // True when both the 43000 and 48000 categories are present, or when category 33 alone
             // is present; && binds tighter than ||.
-            return hardware.HardwareCategories.Contains(43000) && hardware.HardwareCategories.Contains(48000) || hardware.HardwareCategories.Contains(33);
+            return hardware.HardwareCategories.Contains(DeviceCategories.CpuModulesCategory) && hardware.HardwareCategories.Contains(DeviceCategories.PowerSupplyModulesCategory) || hardware.HardwareCategories.Contains(DeviceCategories.DPSlaveCategory);
         }
 
         /// <summary>
@@ -42,7 +42,7 @@ namespace Architect.ArchitectureLevels
             {
                 return false;
             }
-            return device.HardwareCategories.Contains(43000) && device.HardwareCategories.Contains(48000);
+            return device.HardwareCategories.Contains(DeviceCategories.CpuModulesCategory) && device.HardwareCategories.Contains(DeviceCategories.PowerSupplyModulesCategory);
         }
 
         public static bool IsCpu(this HardwareBase hardware)
@@ -51,7 +51,7 @@ namespace Architect.ArchitectureLevels
             {
                 return false;
             }
-            return hardware.HardwareCategories.Contains(43000);
+            return hardware.HardwareCategories.Contains(DeviceCategories.CpuModulesCategory);
         }
 
         public static bool IsModbusTcpHead(HardwareBase hardware)
@@ -66,7 +66,7 @@ namespace Architect.ArchitectureLevels
         {
             // Only hardware in category 33 is checked; it counts as a redundant slave when any
             // internal module name contains NX9900 or PO9100.
-            if (device.HardwareCategories != null && device.HardwareCategories.Contains(33))
+            if (device.HardwareCategories != null && device.HardwareCategories.Contains(DeviceCategories.DPSlaveCategory))
             {
                 const string profibusRedundantModulePattern = @"NX9900|PO9100";
                 return device.InternalModules.Where(module => Regex.IsMatch(module.NameTag.DefaultValue, profibusRedundantModulePattern)).Any();
@@ -91,7 +91,7 @@ namespace Architect.ArchitectureLevels
         {
             // A hardware item is I/O when any of its categories is in this list; a null category
             // list means not I/O.
-            var allIoCategories = new List<int> { 41210, 41230, 41200, 41220, 41130, 41120, 41110, 41100, 36 };
+            var allIoCategories = new List<int> { DeviceCategories.AnalogIOInputCategory, DeviceCategories.AnalogIOMiscCategory, DeviceCategories.AnalogIOCategory, DeviceCategories.AnalogIOOutputCategory, DeviceCategories.DigitalIOMiscCategory, DeviceCategories.DigitalIOOutputCategory, DeviceCategories.DigitalIOInputCategory, DeviceCategories.DigitalIOCategory, DeviceCategories.DPModuleCategory };
             var isIo = hardware.HardwareCategories?.Where(category => allIoCategories.Contains(category));
             return isIo != null && isIo.Any();
         }
@@ -121,12 +121,12 @@ namespace Architect.ArchitectureLevels
         public static bool IsNextoEthernet(Device module)
         {
             // Throws if HardwareCategories is null, unlike the checks that guard against null.
-            return module.HardwareCategories.Contains(45000) && module.Family == Enums.DeviceCategories.NextoFamilyId;
+            return module.HardwareCategories.Contains(DeviceCategories.EthernetModulesCategory) && module.Family == Enums.DeviceCategories.NextoFamilyId;
         }
 
         public static bool IsNextoDPMaster(Device module)
         {
-            return module.HardwareCategories.Contains(32) && module.Family == Enums.DeviceCategories.NextoFamilyId;
+            return module.HardwareCategories.Contains(DeviceCategories.DPMasterCategory) && module.Family == Enums.DeviceCategories.NextoFamilyId;
         }
 
         public static bool IsNextoJetIO(Device module)
@@ -170,7 +170,7 @@ namespace Architect.ArchitectureLevels
             {
                 return false;
             }
-            return hardware.HardwareCategories.Contains(32) || hardware.HardwareCategories.Contains(45000);
+            return hardware.HardwareCategories.Contains(DeviceCategories.DPMasterCategory) || hardware.HardwareCategories.Contains(DeviceCategories.EthernetModulesCategory);
         }
 
         public static bool RemoteHasNextoJetIO(Remote remote)

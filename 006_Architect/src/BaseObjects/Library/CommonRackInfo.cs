@@ -106,13 +106,13 @@ namespace Architect.BaseObjects.Library
             if (plcModule.Family == DeviceCategories.NextoFamilyId)
             {
                 return new BitmapImage(
-                    (plcModule.HardwareCategories.Contains(43000)
-                    || plcModule.HardwareCategories.Contains(48000)
-                    || plcModule.HardwareCategories.Contains(33))
+                    (plcModule.HardwareCategories.Contains(DeviceCategories.CpuModulesCategory)
+                    || plcModule.HardwareCategories.Contains(DeviceCategories.PowerSupplyModulesCategory)
+                    || plcModule.HardwareCategories.Contains(DeviceCategories.DPSlaveCategory))
                         ? DefaultTwoSlotModuleLocation
-                        : (plcModule.HardwareCategories.Contains(32)
-                        || plcModule.HardwareCategories.Contains(44000)
-                        || plcModule.HardwareCategories.Contains(45000))
+                        : (plcModule.HardwareCategories.Contains(DeviceCategories.DPMasterCategory)
+                        || plcModule.HardwareCategories.Contains(DeviceCategories.SpecialModulesCategory)
+                        || plcModule.HardwareCategories.Contains(DeviceCategories.EthernetModulesCategory))
                             ? SmallDisplayTwoSlotModuleLocation
                             : plcModule.NumberOfSlots == 2
                                 ? IOTwoSlotModuleLocation
@@ -127,7 +127,7 @@ namespace Architect.BaseObjects.Library
 
             if (plcModule.Family == DeviceCategories.PontoFamilyId)
             {
-                return new BitmapImage(plcModule.HardwareCategories.Contains(33) ? PontoHeadLocation : PontoModuleLocation);
+                return new BitmapImage(plcModule.HardwareCategories.Contains(DeviceCategories.DPSlaveCategory) ? PontoHeadLocation : PontoModuleLocation);
             }
 
             // Any other family gets an empty image.
