@@ -218,7 +218,7 @@ namespace SydaRio.FdtContainer.DbAdapter.Database
                     _xmlDataCache = new XmlDataCache(_projectDatabase.XmlData.ToArray());
 
                     var project = GetProjectByProjectId(projectRecord2.ProjectID);
-                    LoadProjectData((object)projectRecord2 as ProjectRecord2);
+                    LoadProjectData(projectRecord2 as ProjectRecord2);
                     LoadDtms(project.Id, projectRecord2.DTMTable, loadForSaveAs);
                     LoadTopologyNodes(project.Id, projectRecord2.TopologyTable);
                 }
