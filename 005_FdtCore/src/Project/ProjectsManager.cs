@@ -125,18 +125,11 @@ namespace FdtCore.Project
         {
             LongOperationWaiter.Wait(LongOperationWaiter.SynchronizeGuid);
 
-            if (CurrentProjectEnvironment == null)
-            {
-                if (runningAsync)
-                {
-                    LongOperationWaiter.SetCurrentOperation(false, LongOperationWaiter.SynchronizeGuid);
-                }
-
-                return;
-            }
-
             try
             {
+                // Returning from inside the try still runs the finally, which clears the mark.
+                if (CurrentProjectEnvironment == null) return;
+
                 IFrameProject latestProject = synchronizationEnvironment.GetLatestProject(CurrentProjectEnvironment.FrameProject.ProjectName);
                 CurrentProjectEnvironment.SynchronizeProject(latestProject);
             }
@@ -155,18 +148,10 @@ namespace FdtCore.Project
         {
             LongOperationWaiter.Wait(LongOperationWaiter.SaveGuid);
 
-            if (CurrentProjectEnvironment == null)
-            {
-                if (runningAsync)
-                {
-                    LongOperationWaiter.SetCurrentOperation(false, LongOperationWaiter.SaveGuid);
-                }
-
-                return;
-            }
-
             try
             {
+                if (CurrentProjectEnvironment == null) return;
+
                 IFrameProject latestProject = synchronizationEnvironment.GetLatestProject(CurrentProjectEnvironment.FrameProject.ProjectName);
                 CurrentProjectEnvironment.SaveProject(latestProject);
             }
@@ -189,18 +174,10 @@ namespace FdtCore.Project
         {
             LongOperationWaiter.Wait(LongOperationWaiter.CloseGuid);
 
-            if (CurrentProjectEnvironment == null)
-            {
-                if (runningAsync)
-                {
-                    LongOperationWaiter.SetCurrentOperation(false, LongOperationWaiter.CloseGuid);
-                }
-
-                return;
-            }
-
             try
             {
+                if (CurrentProjectEnvironment == null) return;
+
                 if (unlockProject)
                 {
                     environment.FdtFrameAdapter.Release(CurrentProjectEnvironment.Identifier);
