@@ -153,20 +153,13 @@ namespace Architect.TableSources.Profibus
             if (newIndex == 0)
             {
                 this.sourceRows[0].InitializeFirstItemValues();
-
-                for (int i = 1; i < this.sourceRows.Count; i++)
-                {
-                    this.sourceRows[i].UpdateItemValues(this.sourceRows[i - 1]);
-                }
             }
-            else
+
+            // A change at one index can alter every later row, so the chain is recomputed from
+            // there to the end.
+            for (int i = System.Math.Max(newIndex, 1); i < this.sourceRows.Count; i++)
             {
-                // A change at one index can alter every later row, so the chain is recomputed from
-                // there to the end.
-                for (int i = newIndex; i < this.sourceRows.Count; i++)
-                {
-                    this.sourceRows[i].UpdateItemValues(this.sourceRows[i - 1]);
-                }
+                this.sourceRows[i].UpdateItemValues(this.sourceRows[i - 1]);
             }
 
             this.isRunningListUpdate = false;
