@@ -110,7 +110,7 @@ namespace Architect.TableSources.Log
         {
             // Nothing is drawn during a long operation; pending entries stay queued until a later
             // call.
-            if (LongOperation.Instance.IsRunning || !this.UnprocessedEntries.Any())
+            if (LongOperation.Instance.IsRunning || this.UnprocessedEntries.Count == 0)
             {
                 return;
             }
