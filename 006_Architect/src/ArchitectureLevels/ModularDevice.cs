@@ -656,7 +656,7 @@ namespace Architect.ArchitectureLevels
                             }
                         }
 
-                        // Returns true only when the rack change succeeded.
+                        // No rack holds the new total, so the module is refused.
                         return false;
                     }
                 }
