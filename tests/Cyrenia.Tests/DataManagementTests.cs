@@ -144,6 +144,21 @@ namespace Cyrenia.Tests
             project = fdt.GetProjectRecord(projectId.ToString(), Tester, DataAccessModeEnum.Open, out _);
             Assert.Equal(1, project.DTMTable[dtmId.ToString()].InstanceData.Count());
 
+            // A data block added, removed and added again keeps the bytes last written through two saves.
+            data = project.DTMTable[dtmId.ToString()].InstanceData;
+            data.Lock(Tester, out _);
+            data.AddRecord("events");
+            data.RemoveRecord("events");
+            data.AddRecord("events").WriteData(new byte[] { 12 });
+            data.Unlock();
+            fdt.Save(projectId.ToString());
+            fdt.Save(projectId.ToString());
+            fdt.Release(projectId.ToString());
+            Start(ConnectionStrategy.Server);
+            fdt = CreateFdtAdapter();
+            project = fdt.GetProjectRecord(projectId.ToString(), Tester, DataAccessModeEnum.Open, out _);
+            Assert.Equal(new byte[] { 12 }, project.DTMTable[dtmId.ToString()].InstanceData["events"].ReadData());
+
             // A DTM removed, added again and removed again before a save is deleted by that save.
             project.DTMTable.RemoveDTM(dtmId.ToString());
             project.DTMTable.Add(dtmId.ToString());

@@ -176,7 +176,8 @@ namespace DataManagement.FdtData
             DtmDataDeleteHandler = dtmDataRepository as Server.IDeleteDataRepository;
 
             // Deletes server rows for removed keys first, so a key removed and re-added is saved
-            // as a new item.
+            // as a new item; a key live again then leaves the pending removals, so a later save
+            // does not delete its row.
             foreach (Server.DtmDataItem dataItem in DtmDataBlocksRepository.GetAll(dtmId))
             {
                 if (DataBlocksToRemove.ContainsKey(dataItem.Key))
@@ -190,6 +191,11 @@ namespace DataManagement.FdtData
                         success = false;
                     }
                 }
+            }
+
+            foreach (string key in dataBlocks.Keys)
+            {
+                DataBlocksToRemove.Remove(key);
             }
 
             foreach (DtmDataRecord dataRecord in GetEnumerable())
