@@ -228,8 +228,10 @@ namespace SydaRio.FdtContainer.DbAdapter
             lock (_projectsLock)
             {
                 // Clearing first means a null project list from the data manager leaves an empty
-                // list rather than stale entries.
+                // list rather than stale entries; pending deletes belong to the list they were
+                // made on, so they go with it.
                 _projects.Clear();  // reset
+                _delayDeleteProjects.Clear();
                 var projects = _dataManager.Projects;
                 if (projects == null)
                 {
