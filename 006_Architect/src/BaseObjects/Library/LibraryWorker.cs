@@ -1522,13 +1522,9 @@ namespace Architect.BaseObjects.Library
                         io.UpdateInterfaces(module.Interfaces);
                         io.UpdateStructs(remote.StructTypes.Values);
                         io.UpdateEnums(remote.EnumTypes.Values);
+                        UpdateLanguagesCollection(io.Name, remote.Languages);
                         break;
                     }
-
-                    // This runs for every I/O visited before a match or break, not only the
-                    // matched one. It merges the remote's languages into the entries of unrelated
-                    // modules as well.
-                    UpdateLanguagesCollection(io.Name, remote.Languages);
                 }
             }
         }
