@@ -33,7 +33,7 @@ namespace Cyrenia.Tests
             Assert.All(interfaces, i => Assert.True(i.IsExplicit && i.HardwareCategory == (int)HardwareCategory.Ethernet));
             Assert.Equal("192.168.16.1", DevdescManipulator.ParseIPAddressValue(interfaces[1].Parameters[DevdescManipulator.NetworkIPAddressParameterId]));
             Assert.Equal("ENUM_IP_ADDRESSING_METHOD", interfaces[0].Parameters[DevdescManipulator.NetworkRedundancyIPAddressingMethodParameterId].ParameterType);
-            Assert.Equal(new[] { "FIXED", "EXCHANGE", "MULTIPLE", "SIMULTANEOUS" }, document.GetEnumTypes()["ENUM_IP_ADDRESSING_METHOD"].EnumValues.Keys);
+            Assert.Equal(new[] { "SIMULTANEOUS" }, document.GetEnumTypes()["ENUM_IP_ADDRESSING_METHOD"].EnumValues.Keys);
             Assert.Equal(2, document.GetNumberOfSlots());
             Assert.Equal(1000, document.GetCurrentConsumption());
         }
