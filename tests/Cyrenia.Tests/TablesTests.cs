@@ -51,5 +51,26 @@ namespace Cyrenia.Tests
             row.Size = null;
             Assert.Equal(300, outputs.Size);
         }
+
+        [Fact]
+        public void AvailableRowsFollowTheirAreaWhenItMoves()
+        {
+            var memory = new IECMemory();
+            var available = new IECAllocationAvailableItem(memory.GetAllocation(IECMemorySectionType.I, IECMemoryAllocationType.MemoryIConvertibleToRedundant));
+            var coils = (IECMemoryAllocationModbus)memory.GetAllocation(IECMemorySectionType.Q, IECMemoryAllocationType.SupervisoryModbusServerCoilsRedundant);
+            var coilsAvailable = new ModbusAllocationAvailableItem(coils);
+            var changed = new List<string>();
+            available.PropertyChanged += (sender, e) => changed.Add(e.PropertyName);
+            coilsAvailable.PropertyChanged += (sender, e) => changed.Add("coils " + e.PropertyName);
+
+            memory.GetAllocation(IECMemorySectionType.I, IECMemoryAllocationType.MemoryIRedundant).Size = 10000;
+            Assert.Contains(nameof(available.IECAddreesRange), changed);
+            Assert.Equal("%IB10000 ... %IB18191", available.IECAddreesRange);
+
+            int coilsSize = coilsAvailable.Size.Value;
+            coils.ModbusMappingsAllocation.MinimumAddress = coils.ModbusMappingsAllocation.StartAddress + 100;
+            Assert.Contains("coils " + nameof(coilsAvailable.ModbusAddressRange), changed);
+            Assert.Equal(coilsSize, coilsAvailable.Size);
+        }
     }
 }

@@ -33,6 +33,7 @@ namespace Architect.MemoryAllocation
         // The values last announced through PropertyChanged.
         private int notifiedStartAddress;
         private int notifiedAvailableBytes;
+        private int notifiedEndAddress;
 
         public event PropertyChangedEventHandler PropertyChanged;
 
@@ -151,7 +152,8 @@ namespace Architect.MemoryAllocation
         }
 
         /// <summary>
-        /// Announces the addresses that changed since the last call.
+        /// Announces the addresses that changed since the last call. AvailableBytes is announced
+        /// also when the end moves, as the free range at the end moves with it.
         /// </summary>
         internal virtual void NotifyAddresses()
         {
@@ -162,9 +164,10 @@ namespace Architect.MemoryAllocation
                 OnPropertyChanged(nameof(EndAddress));
             }
 
-            if (notifiedAvailableBytes != AvailableBytes)
+            if (notifiedAvailableBytes != AvailableBytes || notifiedEndAddress != EndAddress)
             {
                 notifiedAvailableBytes = AvailableBytes;
+                notifiedEndAddress = EndAddress;
                 OnPropertyChanged(nameof(AvailableBytes));
             }
         }

@@ -45,6 +45,9 @@ namespace Architect.MemoryAllocation
             ModbusMappingsAllocation.Place(nextModbusAddresses);
         }
 
+        /// <summary>
+        /// Also announces a move of the Modbus range, with AvailableBytes for the free range at its end.
+        /// </summary>
         internal override void NotifyAddresses()
         {
             base.NotifyAddresses();
@@ -53,6 +56,7 @@ namespace Architect.MemoryAllocation
                 notifiedMappingStartAddress = ModbusMappingsAllocation.StartAddress;
                 notifiedMappingEndAddress = ModbusMappingsAllocation.EndAddress;
                 OnPropertyChanged(nameof(ModbusMappingsAllocation));
+                OnPropertyChanged(nameof(AvailableBytes));
             }
         }
     }
