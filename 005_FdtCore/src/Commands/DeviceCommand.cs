@@ -60,8 +60,9 @@ namespace FdtCore.Commands
                 case DeviceOperation.StartDtm:
                 case DeviceOperation.StartDevice:
                     return true;
+                // The running operation stays enabled: a second request cancels it.
                 default:
-                    return !networkItem.IsBusy;
+                    return !networkItem.IsBusy || LongOperation.DeviceOperation == Operation;
             }
         }
 
