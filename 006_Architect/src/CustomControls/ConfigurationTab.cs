@@ -29,8 +29,8 @@ namespace Architect.CustomControls
         /// </summary>
         private bool removingControl;
         /// <summary>
-        /// Set once an asynchronous close attempt finishes, so further CloseRequest calls do
-        /// nothing.
+        /// Set while an asynchronous close attempt runs, so further CloseRequest calls do nothing
+        /// until it ends.
         /// </summary>
         private bool closeRequestExecuted;
 
@@ -121,7 +121,7 @@ namespace Architect.CustomControls
         /// </summary>
         internal void CloseRequest()
         {
-            // Ignored while removal is in progress or after an earlier attempt has completed.
+            // Ignored while removal or an earlier attempt is in progress.
             if (closeRequestExecuted || removingControl)
             {
                 return;
@@ -139,7 +139,7 @@ namespace Architect.CustomControls
         /// </summary>
         private void TryCloseRequestAsync()
         {
-            closeRequestExecuted = false;
+            closeRequestExecuted = true;
 
             try
             {
@@ -160,8 +160,9 @@ namespace Architect.CustomControls
             }
             finally
             {
-                // Marked done whether the close succeeded, failed or was forced.
-                closeRequestExecuted = true;
+                // Cleared whether the close succeeded, failed or was forced, so a tab left open can
+                // be closed again.
+                closeRequestExecuted = false;
             }
         }
 
