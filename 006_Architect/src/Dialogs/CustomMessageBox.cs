@@ -115,12 +115,13 @@ namespace Architect.Dialogs
 						result = messageBoxWindow.Result;
 					});
 
-			// The window reports its action button as OK. For Yes/No layouts, that result is
-			// translated to Yes. OKCancel keeps OK, and all other results pass through unchanged.
+			// The window reports its action button as OK and its second button as Cancel. For
+			// Yes/No layouts, these are translated to Yes and No. OKCancel keeps them, and all
+			// other results pass through unchanged.
 			if ((button == MessageBoxButton.YesNo || button == MessageBoxButton.YesNoCancel)
-				&& result == MessageBoxResult.OK)
+				&& (result == MessageBoxResult.OK || result == MessageBoxResult.Cancel))
 			{
-				return MessageBoxResult.Yes;
+				return result == MessageBoxResult.OK ? MessageBoxResult.Yes : MessageBoxResult.No;
 			}
 
 			return result;
