@@ -74,6 +74,8 @@ namespace Architect
                 return;
             }
 
+            // The save dialog has had the user confirm replacing an existing file.
+            File.Delete(path);
             using (ZipArchive archive = ZipFile.Open(path, ZipArchiveMode.Create))
             {
                 foreach (string file in files)
