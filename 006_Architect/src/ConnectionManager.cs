@@ -202,7 +202,8 @@ namespace Architect
         }
         internal void TryConnectServer()
         {
-            if (IsConnectedToServer || IsConnectingServer)
+            // IsConnectedToServer stays set when no connection is up, so IsConnected is tested too.
+            if ((IsConnected && IsConnectedToServer) || IsConnectingServer)
             {
                 return;
             }
@@ -420,9 +421,11 @@ namespace Architect
                 try
                 {
                     ConnectServer();
-                    // Raised whenever ConnectServer returns without throwing, whether or not the
-                    // connection succeeded.
-                    OnAsyncServerConnectionSuccessful();
+                    // Raised only when the server connection is up; ConnectServer sets IsConnected.
+                    if (IsConnected)
+                    {
+                        OnAsyncServerConnectionSuccessful();
+                    }
                 }
                 finally
                 {
