@@ -66,12 +66,17 @@ namespace FdtCore.ScanTopology
                 .Select(c => new { eg = c, catalogDevice = c.fd1Device.IdentificationFromCatalog })
                 .Select(c => new FilteringResults(c.eg.fd1Device, c.catalogDevice.DeviceTypes));
 
-            // SingleOrDefault throws when more than one FDT1 result exists, and a null result
-            // makes the next line throw, so this path expects exactly one FDT1 result.
+            // Every FDT1 result carries the same scanned identification, so the first one gives the
+            // protocol. Without any, there is nothing to offer.
             Fdt1MatchingDeviceResult singleFdt1Result = devices
                 .Where(device => device is Fdt1MatchingDeviceResult)
                 .Select(device => device as Fdt1MatchingDeviceResult)
-                .SingleOrDefault();
+                .FirstOrDefault();
+
+            if (singleFdt1Result == null)
+            {
+                return Enumerable.Empty<ScanCatalogEntry>();
+            }
 
             // Every catalog type registered for the scanned protocol is added as a generic
             // candidate next to the DTM-ident matches.
