@@ -247,24 +247,31 @@ namespace Architect
             // IsTesting is set first so that TestConnectionAsync and SaveAndConnect ignore new
             // requests while this test runs.
             IsTesting = true;
-            IsTested = false;
-            ServerIP.Value = TcpVerifier.RemoveLeadingZeros(ServerIP.Value);
-
-            // An IP that does not parse leaves the result false without any connection attempt.
-            bool isValidConnection = false;
-
-            if (IPAddress.TryParse(ServerIP.Value, out IPAddress ipAddress))
+            try
             {
-                ConnectionAdapter connection = new ConnectionAdapter();
-                connection.DataHandlingError += ServerConnection_DataHandlingError;
-                isValidConnection = connection.TestConnection(serverAddress: ipAddress, port: int.Parse(ServerPort.Value, provider: CultureInfo.InvariantCulture), ServerUser, pass: SafetyManager.GetSafe().Encrypt(SecureServerPassword));
-            }
+                IsTested = false;
+                ServerIP.Value = TcpVerifier.RemoveLeadingZeros(ServerIP.Value);
 
-            // IsValid is set before IsTested and IsTesting change, so the result is already in
-            // place when the test is flagged as done.
-            IsValid = isValidConnection;
-            IsTested = true;
-            IsTesting = false;
+                // An IP that does not parse leaves the result false without any connection attempt.
+                bool isValidConnection = false;
+
+                if (IPAddress.TryParse(ServerIP.Value, out IPAddress ipAddress))
+                {
+                    ConnectionAdapter connection = new ConnectionAdapter();
+                    connection.DataHandlingError += ServerConnection_DataHandlingError;
+                    isValidConnection = connection.TestConnection(serverAddress: ipAddress, port: int.Parse(ServerPort.Value, provider: CultureInfo.InvariantCulture), ServerUser, pass: SafetyManager.GetSafe().Encrypt(SecureServerPassword));
+                }
+
+                // IsValid is set before IsTested and IsTesting change, so the result is already in
+                // place when the test is flagged as done.
+                IsValid = isValidConnection;
+                IsTested = true;
+            }
+            finally
+            {
+                // Also after a failed test, so that later tests and saves are not ignored.
+                IsTesting = false;
+            }
         }
 
         private void ServerConnection_DataHandlingError(object sender, DataHandlingErrorEventArgs e)
