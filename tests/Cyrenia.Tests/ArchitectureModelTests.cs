@@ -75,6 +75,26 @@ namespace Cyrenia.Tests
             Assert.Equal(ListChangedType.ItemChanged, change.ListChangedType);
             Assert.Equal(1, change.NewIndex);
             Assert.Equal(nameof(VerifiableIPValue.Value), change.PropertyDescriptor.Name);
+
+            // An item put in place of another is reported, and so are its own changes; the old one's are not.
+            var replaced = addresses[0];
+            addresses[0] = new VerifiableIPValue();
+            Assert.Equal(ListChangedType.ItemChanged, change.ListChangedType);
+            Assert.Equal(0, change.NewIndex);
+            Assert.Null(change.PropertyDescriptor);
+            change = null;
+            replaced.Value = "10.0.0.2";
+            Assert.Null(change);
+            addresses[0].Value = "10.0.0.3";
+            Assert.Equal(nameof(VerifiableIPValue.Value), change.PropertyDescriptor.Name);
+
+            // A list made from items reports their changes as well.
+            var given = new ExtendedBindingList<VerifiableIPValue>(new List<VerifiableIPValue> { new VerifiableIPValue() });
+            given.ListChanged += (sender, e) => change = e;
+            change = null;
+            given[0].Value = "10.0.0.4";
+            Assert.Equal(0, change.NewIndex);
+            Assert.Equal(nameof(VerifiableIPValue.Value), change.PropertyDescriptor.Name);
         }
 
         private static ArchitectureLevelDevice Validate(string ip, string mask, string gateway)

@@ -17,15 +17,45 @@ namespace Architect.FrameworkExtensions.Objects
         }
 
         /// <summary>
-        /// Every item must implement INotifyPropertyChanged or the cast throws. No descriptors are
-        /// cached here, so their changes are reported only after an item of the same type has been
-        /// added.
+        /// Every item must implement INotifyPropertyChanged or the cast throws. The descriptors of
+        /// their types are cached here, as OnListChanged does for added items.
         /// </summary>
         public ExtendedBindingList(IList<T> items)
             : base(items)
         {
+            propertyDescriptorsByType = new Dictionary<Type, PropertyDescriptorCollection>();
             foreach (var item in items)
+            {
+                if (!propertyDescriptorsByType.ContainsKey(item.GetType()))
+                    propertyDescriptorsByType.Add(item.GetType(), TypeDescriptor.GetProperties(item));
+
                 ((INotifyPropertyChanged)item).PropertyChanged += Item_PropertyChanged;
+            }
+        }
+
+        /// <summary>
+        /// The base reports a replacement as ItemChanged, which OnListChanged drops, so the new item
+        /// is subscribed here in place of the old one and the replacement is raised.
+        /// </summary>
+        protected override void SetItem(int index, T item)
+        {
+            if (this[index] is INotifyPropertyChanged oldItem)
+                oldItem.PropertyChanged -= Item_PropertyChanged;
+
+            base.SetItem(index, item);
+
+            if (item is INotifyPropertyChanged newItem)
+            {
+                if (propertyDescriptorsByType == null)
+                    propertyDescriptorsByType = new Dictionary<Type, PropertyDescriptorCollection>();
+
+                if (!propertyDescriptorsByType.ContainsKey(item.GetType()))
+                    propertyDescriptorsByType.Add(item.GetType(), TypeDescriptor.GetProperties(item));
+
+                newItem.PropertyChanged += Item_PropertyChanged;
+            }
+
+            base.OnListChanged(new ListChangedEventArgs(ListChangedType.ItemChanged, index));
         }
 
         /// <summary>
