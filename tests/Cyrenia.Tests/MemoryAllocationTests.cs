@@ -78,6 +78,12 @@ namespace Cyrenia.Tests
             Assert.Equal(new IECAddress(IECMemorySectionType.Q, tbo.StartAddress + 16, 0), channels[8][IECMemoryAllocationType.DigitalInputsTBO].Address);
             Assert.Equal(tbo.ModbusMappingsAllocation.StartAddress + 8, channels[8][IECMemoryAllocationType.DigitalInputsTBO].ModbusAddress);
             Assert.Equal("%QX" + ept.StartAddress.ToString("00000") + ".7", channels[7][IECMemoryAllocationType.DigitalInputsEPT].FormattedAddress);
+
+            // A LINT takes eight bytes, so the next variable of its area follows them.
+            var counters = new Dictionary<IECMemoryAllocationType, IECAddress> { [IECMemoryAllocationType.DigitalInputsTBO] = new IECAddress(IECMemorySectionType.Q, 0, 0) };
+            var longs = Enumerable.Range(0, 2).Select(i => new IECVariable(new TagBuilder { Root = "L" + i }, IECMemorySectionType.Q, IECDataType.LINT, IECMemoryAllocationType.DigitalInputsTBO, string.Empty)).ToList();
+            longs.ForEach(variable => variable.AllocateAddresses(counters));
+            Assert.Equal(new IECAddress(IECMemorySectionType.Q, 8, 0), longs[1].Address);
         }
 
         [Fact]

@@ -214,11 +214,16 @@ namespace Architect.IECLanguageManager
 					currentIECAddresses[this.MemoryAllocationType] += IECVariableHelper.Word;
 					break;
 
-				// DINT, DWORD, REAL and LINT advance the counter by two Word steps, four bytes.
+				// LINT advances the counter by eight bytes: two Word steps here, two with DINT.
+				case IECDataType.LINT:
+					currentIECAddresses[this.MemoryAllocationType] += IECVariableHelper.Word;
+					currentIECAddresses[this.MemoryAllocationType] += IECVariableHelper.Word;
+					goto case IECDataType.DINT;
+
+				// DINT, DWORD and REAL advance the counter by two Word steps, four bytes.
 				case IECDataType.DINT:
 				case IECDataType.DWORD:
 				case IECDataType.REAL:
-				case IECDataType.LINT:
 					currentIECAddresses[this.MemoryAllocationType] += IECVariableHelper.Word;
 					currentIECAddresses[this.MemoryAllocationType] += IECVariableHelper.Word;
 					// Data types not listed here leave the counter unchanged.
