@@ -87,7 +87,9 @@ namespace Architect.Dialogs
 			// dialog's DataContext.
 			ArchitectApplication.Instance.ActiveProject.ArchitectureLevelsSegment.AddProtocol(parsedProtocol);
 
-			// Selects the first tab when none is selected, so the Remove buttons have a target.
+			// Shows the tab list again if a Remove with no tab selected hid it, and selects the
+			// first tab when none is selected, so the Remove buttons have a target.
+			this.ProtocolsList.Visibility = Visibility.Visible;
 			if (this.ProtocolsList.Items != null && this.ProtocolsList.SelectedItem == null)
 			{
 				this.ProtocolsList.SelectedIndex = 0;
