@@ -17,20 +17,14 @@ namespace Architect.FrameworkExtensions.Objects
         }
 
         /// <summary>
-        /// Every item must implement INotifyPropertyChanged or the cast throws. The descriptors of
-        /// their types are cached here, as OnListChanged does for added items.
+        /// Every item must implement INotifyPropertyChanged or the cast throws. Each is subscribed
+        /// as an added item is.
         /// </summary>
         public ExtendedBindingList(IList<T> items)
             : base(items)
         {
-            propertyDescriptorsByType = new Dictionary<Type, PropertyDescriptorCollection>();
             foreach (var item in items)
-            {
-                if (!propertyDescriptorsByType.ContainsKey(item.GetType()))
-                    propertyDescriptorsByType.Add(item.GetType(), TypeDescriptor.GetProperties(item));
-
-                ((INotifyPropertyChanged)item).PropertyChanged += Item_PropertyChanged;
-            }
+                Subscribe((INotifyPropertyChanged)item);
         }
 
         /// <summary>
@@ -45,15 +39,7 @@ namespace Architect.FrameworkExtensions.Objects
             base.SetItem(index, item);
 
             if (item is INotifyPropertyChanged newItem)
-            {
-                if (propertyDescriptorsByType == null)
-                    propertyDescriptorsByType = new Dictionary<Type, PropertyDescriptorCollection>();
-
-                if (!propertyDescriptorsByType.ContainsKey(item.GetType()))
-                    propertyDescriptorsByType.Add(item.GetType(), TypeDescriptor.GetProperties(item));
-
-                newItem.PropertyChanged += Item_PropertyChanged;
-            }
+                Subscribe(newItem);
 
             base.OnListChanged(new ListChangedEventArgs(ListChangedType.ItemChanged, index));
         }
@@ -65,19 +51,26 @@ namespace Architect.FrameworkExtensions.Objects
         protected override void OnListChanged(ListChangedEventArgs e)
         {
             if (e.ListChangedType == ListChangedType.ItemAdded && Items[e.NewIndex] is INotifyPropertyChanged item) 
-            {
-                if (propertyDescriptorsByType == null)
-                    propertyDescriptorsByType = new Dictionary<Type, PropertyDescriptorCollection>();
-
-                if (!propertyDescriptorsByType.ContainsKey(item.GetType()))
-                    propertyDescriptorsByType.Add(item.GetType(), TypeDescriptor.GetProperties(item));
-
-                item.PropertyChanged += Item_PropertyChanged;
-            }
+                Subscribe(item);
 
             // Not sure when or why the event argument's property descriptor was set to null, so this is to override it back to the property
             if (e.ListChangedType != ListChangedType.ItemChanged)
                 base.OnListChanged(e);
+        }
+
+        /// <summary>
+        /// Caches the descriptors of the item's type, which Item_PropertyChanged needs to report
+        /// its changes, and subscribes to them.
+        /// </summary>
+        private void Subscribe(INotifyPropertyChanged item)
+        {
+            if (propertyDescriptorsByType == null)
+                propertyDescriptorsByType = new Dictionary<Type, PropertyDescriptorCollection>();
+
+            if (!propertyDescriptorsByType.ContainsKey(item.GetType()))
+                propertyDescriptorsByType.Add(item.GetType(), TypeDescriptor.GetProperties(item));
+
+            item.PropertyChanged += Item_PropertyChanged;
         }
 
         private void Item_PropertyChanged(object sender, PropertyChangedEventArgs e)
